@@ -54,7 +54,7 @@ namespace Welririx.Core.BatchProcessing
     }
     public abstract class CtrlInfoListBase : List<CtrlInfoBase>
     {
-        public virtual Result Add<T>(ControlCollection controls) where T : CtrlInfoBase
+        public virtual Result Add<T>(ControlCollection controls) where T : CtrlInfoBase, new()
         {
             Result r = Result.Success;
             try

@@ -1,0 +1,563 @@
+// Stand-in for the Welririx web controls: every control renders plain HTML with name = its ClientID; buttons,
+// menu commands and tree nodes are submit buttons naming the event (the applet method) and its argument.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using Welririx.Core.Data;
+
+namespace Welririx.UI.Web.Controls
+{
+    /// <summary>A control whose value is bound to a component property ("Component.Property").</summary>
+    public interface IBinding
+    {
+        string Bind { get; set; }
+        string Moniker { get; set; }
+        object Value { get; set; }
+    }
+
+    /// <summary>A control that posts a value, kept in ControlValues under its ClientID.</summary>
+    public interface IValueControl
+    {
+        object Value { get; set; }
+        string ValidationMessage { get; set; }
+        void ReadPosted(NameValueCollection form);
+    }
+
+    public abstract class WebControlBase : Control
+    {
+        protected WebControlBase()
+        {
+            Enabled = true;
+        }
+
+        public string Caption { get; set; }
+        public bool Enabled { get; set; }
+        public bool IsVisible { set { Visible = value; } }
+        public string ValidationMessage { get; set; }
+
+        protected static string Encode(object text)
+        {
+            return HttpUtility.HtmlEncode(Convert.ToString(text, CultureInfo.InvariantCulture));
+        }
+
+        protected static string EventValue(string method, string source, string argument)
+        {
+            return Encode(method + "|" + source + "|" + argument);
+        }
+
+        /// <summary>A submit button that calls the applet method.</summary>
+        protected static void WriteEventButton(HtmlTextWriter writer, string text, string method, string source, string argument, bool enabled)
+        {
+            writer.Write("<button type=\"submit\" name=\"__event\" value=\"{0}\"{1}>{2}</button>",
+                EventValue(method, source, argument), enabled ? "" : " disabled=\"disabled\"", Encode(text));
+        }
+
+        protected void WriteCaption(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(Caption))
+                writer.Write("<label for=\"{0}\">{1}</label> ", ClientID, Encode(Caption));
+        }
+
+        protected void WriteValidation(HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(ValidationMessage))
+                writer.Write(" <span class=\"validation\">{0}</span>", Encode(ValidationMessage));
+        }
+
+        protected string Disabled { get { return Enabled ? "" : " disabled=\"disabled\""; } }
+    }
+
+    public class EditBox : WebControlBase, IValueControl, IBinding
+    {
+        public EditBox()
+        {
+            FormatType = "General";
+        }
+
+        public string Text { get; set; }
+        public string Bind { get; set; }
+        public string Moniker { get; set; }
+        public string FormatType { get; set; }
+        public bool Required { get; set; }
+
+        public object Value
+        {
+            get { return Text; }
+            set
+            {
+                if (value is DateTime)
+                    Text = ((DateTime)value).ToString(FormatType == "DateTime" ? "yyyy-MM-dd HH:mm" : "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                else
+                    Text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            }
+        }
+
+        public void ReadPosted(NameValueCollection form)
+        {
+            if (form[ClientID] != null) Text = form[ClientID];
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<span class=\"field\">");
+            WriteCaption(writer);
+            writer.Write("<input type=\"text\" id=\"{0}\" name=\"{0}\" value=\"{1}\"{2}/>", ClientID, Encode(Text), Enabled ? "" : " readonly=\"readonly\"");
+            WriteValidation(writer);
+            writer.Write("</span>");
+        }
+    }
+
+    public class CheckBox : WebControlBase, IValueControl, IBinding
+    {
+        public bool Checked { get; set; }
+        public string Bind { get; set; }
+        public string Moniker { get; set; }
+        public string ChangeEvent { get; set; }
+
+        public object Value
+        {
+            get { return Checked; }
+            set { Checked = value is bool ? (bool)value : "Y".Equals(value) || "true".Equals(Convert.ToString(value), StringComparison.OrdinalIgnoreCase); }
+        }
+
+        public void ReadPosted(NameValueCollection form)
+        {
+            Checked = form[ClientID] == "Y";
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<span class=\"field\">");
+            if (Enabled)
+                writer.Write("<input type=\"checkbox\" id=\"{0}\" name=\"{0}\" value=\"Y\"{1}/>", ClientID, Checked ? " checked=\"checked\"" : "");
+            else
+                writer.Write("<input type=\"hidden\" name=\"{0}\" value=\"{1}\"/><input type=\"checkbox\" id=\"{0}\" disabled=\"disabled\"{2}/>", ClientID, Checked ? "Y" : "N", Checked ? " checked=\"checked\"" : "");
+            WriteCaption(writer);
+            if (!string.IsNullOrEmpty(ChangeEvent))
+                WriteEventButton(writer, "Apply", ChangeEvent, ClientID, "", Enabled);
+            writer.Write("</span>");
+        }
+    }
+
+    public class RadioButton : WebControlBase
+    {
+        public string Text { get; set; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<label><input type=\"radio\" name=\"{0}\"/>{1}</label>", ClientID, Encode(Text));
+        }
+    }
+
+    public class Label : WebControlBase
+    {
+        public string Text { get; set; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<span id=\"{0}\">{1}</span>", ClientID, Encode(Text));
+        }
+    }
+
+    public class DropDownItem : Control
+    {
+        public DropDownItem()
+        {
+        }
+
+        public DropDownItem(string text, string value)
+        {
+            Text = text;
+            Value = value;
+        }
+
+        public string Text { get; set; }
+        public string Value { get; set; }
+    }
+
+    public class DropDownBox : WebControlBase, IValueControl, IBinding
+    {
+        private readonly List<DropDownItem> items = new List<DropDownItem>();
+
+        public List<DropDownItem> Items { get { return items; } }
+        public string SelectedValue { get; set; }
+        public string Bind { get; set; }
+        public string Moniker { get; set; }
+        public string ChangeEvent { get; set; }
+
+        public string SelectedText
+        {
+            set
+            {
+                DropDownItem item = items.FirstOrDefault(i => i.Text == value);
+                SelectedValue = item == null ? value : item.Value;
+            }
+        }
+
+        public object Value
+        {
+            get { return SelectedValue; }
+            set { SelectedValue = Convert.ToString(value, CultureInfo.InvariantCulture); }
+        }
+
+        protected override void AddParsedSubObject(object obj)
+        {
+            if (obj is DropDownItem) items.Add((DropDownItem)obj);
+        }
+
+        public void ReadPosted(NameValueCollection form)
+        {
+            if (form[ClientID] != null) SelectedValue = form[ClientID];
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<span class=\"field\">");
+            WriteCaption(writer);
+            writer.Write("<select id=\"{0}\" name=\"{0}\"{1}>", ClientID, Disabled);
+            foreach (DropDownItem item in items)
+                writer.Write("<option value=\"{0}\"{1}>{2}</option>", Encode(item.Value), item.Value == SelectedValue ? " selected=\"selected\"" : "", Encode(item.Text));
+            writer.Write("</select>");
+            if (!string.IsNullOrEmpty(ChangeEvent))
+                WriteEventButton(writer, "Apply", ChangeEvent, ClientID, "", Enabled);
+            writer.Write("</span>");
+        }
+    }
+
+    public class GroupBox : WebControlBase
+    {
+        public string Text { get; set; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<fieldset id=\"{0}\"><legend>{1}</legend>", ClientID, Encode(Text));
+            RenderChildren(writer);
+            writer.Write("</fieldset>");
+        }
+    }
+
+    public class Splitter : WebControlBase
+    {
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<div id=\"{0}\">", ClientID);
+            RenderChildren(writer);
+            writer.Write("</div>");
+        }
+    }
+
+    public class Drawer : WebControlBase { }
+
+    public class Container : WebControlBase { }
+
+    /// <summary>The place a view (.ascx) is swapped into.</summary>
+    public class UserControlContainer : WebControlBase
+    {
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<div id=\"{0}\">", ClientID);
+            RenderChildren(writer);
+            writer.Write("</div>");
+        }
+    }
+
+    public class MenuCommand : WebControlBase
+    {
+        public MenuCommand()
+        {
+        }
+
+        public MenuCommand(string text, string handlerMethodName)
+        {
+            Text = text;
+            Handler = handlerMethodName;
+        }
+
+        public string Text { get; set; }
+        public string Handler { get; set; }
+
+        internal void Render(HtmlTextWriter writer, string source, string argument)
+        {
+            WriteEventButton(writer, Text, Handler, source, argument, Enabled);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            Render(writer, ClientID, "");
+        }
+    }
+
+    public class Button : WebControlBase
+    {
+        public enum PredefinedButtons { None, Action }
+
+        private readonly List<MenuCommand> contextMenu = new List<MenuCommand>();
+
+        public string Text { get; set; }
+        public string Event { get; set; }
+        public PredefinedButtons PredefinedType { get; set; }
+        public bool ValidatesPageControls { get; set; }
+        public List<MenuCommand> ContextMenu { get { return contextMenu; } }
+
+        protected override void AddParsedSubObject(object obj)
+        {
+            if (obj is MenuCommand) contextMenu.Add((MenuCommand)obj);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<span class=\"button\" id=\"{0}\">", ClientID);
+            if (!string.IsNullOrEmpty(Event))
+                WriteEventButton(writer, Text, Event, ClientID, "", Enabled);
+            else if (!string.IsNullOrEmpty(Text))
+                writer.Write("<b>{0}</b>", Encode(Text));
+            foreach (MenuCommand command in contextMenu)
+                command.Render(writer, ClientID, "");
+            writer.Write("</span> ");
+        }
+    }
+
+    /// <summary>The buttons of a navigation bar, in order.</summary>
+    public class ButtonList : IEnumerable
+    {
+        private readonly NavigationBar bar;
+        internal readonly List<Button> Buttons = new List<Button>();
+
+        internal ButtonList(NavigationBar bar)
+        {
+            this.bar = bar;
+        }
+
+        public void RemoveAt(int index) { bar.Controls.Remove(Buttons[index]); Buttons.RemoveAt(index); }
+
+        public void AddButtonAt(int index, Button button)
+        {
+            Buttons.Insert(Math.Min(index, Buttons.Count), button);
+            bar.Controls.Add(button);
+        }
+
+        public IEnumerator GetEnumerator() { return Buttons.GetEnumerator(); }
+    }
+
+    public class NavigationBar : WebControlBase
+    {
+        public NavigationBar()
+        {
+            Items = new ButtonList(this);
+        }
+
+        public ButtonList Items { get; private set; }
+
+        protected override void AddedControl(Control control, int index)
+        {
+            base.AddedControl(control, index);
+            if (control is Button && !Items.Buttons.Contains((Button)control))
+                Items.Buttons.Add((Button)control);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<div class=\"navbar\" id=\"{0}\">", ClientID);
+            foreach (Button button in Items.Buttons)
+                button.RenderControl(writer);
+            writer.Write("</div>");
+        }
+    }
+
+    public class SearchRange : WebControlBase
+    {
+        public SearchRange()
+        {
+            Items = new List<EditBox>();
+        }
+
+        public List<EditBox> Items { get; private set; }
+    }
+
+    public class GridColumn : WebControlBase
+    {
+        public DataType DataType { get; set; }
+        public bool HideAlways { get; set; }
+        public Grid ParentGrid { get; internal set; }
+        public string Bind { get; set; }
+    }
+
+    public class Grid : WebControlBase, IValueControl
+    {
+        private GridState state;
+
+        public List<GridColumn> Columns { get { return Controls.OfType<GridColumn>().ToList(); } }
+        public GridState State { get { return state ?? (state = new GridState(this)); } }
+        public string EmptyMessage { get; set; }
+        public object Value { get { return State; } set { } }
+        public void AddData(DataTable data) { State.AddData(data); }
+        public void ReadPosted(NameValueCollection form) { throw new NotImplementedException(); }
+    }
+
+    /// <summary>The client state of a grid: its data, the rows the user selected, added, changed or deleted.</summary>
+    public class GridState
+    {
+        public class GridCell
+        {
+            public object Value { get; set; }
+        }
+
+        public class GridCellList
+        {
+            private readonly Dictionary<string, GridCell> cells = new Dictionary<string, GridCell>();
+            private readonly List<GridCell> ordered = new List<GridCell>();
+
+            internal void Add(string columnId, object value)
+            {
+                GridCell cell = new GridCell { Value = value };
+                cells[columnId] = cell;
+                ordered.Add(cell);
+            }
+
+            public GridCell this[int index] { get { return ordered[index]; } }
+            public GridCell this[string columnId] { get { return cells[columnId]; } }
+        }
+
+        public class GridRow
+        {
+            public GridRow()
+            {
+                Cells = new GridCellList();
+            }
+
+            public GridCellList Cells { get; private set; }
+        }
+
+        private readonly Grid grid;
+
+        public GridState(Grid grid)
+        {
+            this.grid = grid;
+        }
+
+        public string ID { get { return grid.ClientID; } }
+        public object DataSource { get; set; }
+        public object SelectedKey { get; set; }
+        public List<GridRow> SelectedRows { get { throw new NotImplementedException(); } }
+        public ICollection UpdatedRows { get { throw new NotImplementedException(); } }
+        public IEnumerable AddedRows { get { throw new NotImplementedException(); } }
+        public IList DeletedKeys { get { throw new NotImplementedException(); } }
+        public GridColumnList Columns { get { return new GridColumnList(grid); } }
+        public Welririx.Core.Result Refresh(bool x) { throw new NotImplementedException(); }
+        public void AddData(object data) { DataSource = data; }
+        public void ClearSelections() { throw new NotImplementedException(); }
+    }
+
+    public class GridColumnList : IEnumerable
+    {
+        private readonly Grid grid;
+
+        internal GridColumnList(Grid grid)
+        {
+            this.grid = grid;
+        }
+
+        public GridColumn this[int index] { get { return grid.Columns[index]; } }
+        public GridColumn this[string id] { get { return grid.Columns.First(c => c.ID == id); } }
+        public IEnumerator GetEnumerator() { return grid.Columns.GetEnumerator(); }
+    }
+
+    /// <summary>The value of a Tree: the node an event concerns.</summary>
+    public class TreeSelectionState
+    {
+        public TreeSelectionState(string actionNodeId)
+        {
+            ActionNodeId = actionNodeId;
+        }
+
+        public string ActionNodeId { get; private set; }
+    }
+
+    public class TreeNodeWeb
+    {
+        public TreeNodeWeb(string nodeId, string text)
+        {
+            NodeId = nodeId;
+            Text = text;
+            ContextMenu = new List<MenuCommand>();
+        }
+
+        public string NodeId { get; private set; }
+        public string Text { get; set; }
+        public string ParentId { get; internal set; }
+        public bool IsSortedByText { get; set; }
+        public bool MightHaveChildren { get; set; }
+        public string ToolTip { get; set; }
+        public string IconUrl { get; set; }
+        public string Message { get; set; }
+        public List<MenuCommand> ContextMenu { get; private set; }
+    }
+
+    /// <summary>The nodes a tree shows; kept in the applet's state between events.</summary>
+    public class TreeModel
+    {
+        public readonly List<TreeNodeWeb> Nodes = new List<TreeNodeWeb>();
+        public string Selected;
+        public readonly Dictionary<string, string> Messages = new Dictionary<string, string>();
+
+        public void Remove(string nodeId, bool itself)
+        {
+            foreach (TreeNodeWeb child in Nodes.Where(n => n.ParentId == nodeId).ToList())
+                Remove(child.NodeId, true);
+            if (itself) Nodes.RemoveAll(n => n.NodeId == nodeId);
+        }
+    }
+
+    public class Tree : WebControlBase, IValueControl
+    {
+        public string SelectEvent { get; set; }
+        public string ExpandEvent { get; set; }
+        internal TreeModel Model { get; set; }
+
+        public object Value { get; set; }
+
+        public void ReadPosted(NameValueCollection form)
+        {
+            Value = new TreeSelectionState(form[ClientID]);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            TreeModel model = Model ?? new TreeModel();
+            writer.Write("<div class=\"tree\" id=\"{0}\"><input type=\"hidden\" name=\"{0}\" value=\"{1}\"/>", ClientID, Encode(model.Selected));
+            RenderNodes(writer, model, model.Nodes.Where(n => !model.Nodes.Any(p => p.NodeId == n.ParentId)).ToList(), false);
+            writer.Write("</div>");
+        }
+
+        private void RenderNodes(HtmlTextWriter writer, TreeModel model, List<TreeNodeWeb> nodes, bool sorted)
+        {
+            if (nodes.Count == 0) return;
+            if (sorted) nodes = nodes.OrderBy(n => n.Text, StringComparer.OrdinalIgnoreCase).ToList();
+            writer.Write("<ul>");
+            foreach (TreeNodeWeb node in nodes)
+            {
+                List<TreeNodeWeb> children = model.Nodes.Where(n => n.ParentId == node.NodeId).ToList();
+                writer.Write("<li class=\"node{0}\" data-node=\"{1}\" title=\"{2}\">", node.NodeId == model.Selected ? " selected" : "", Encode(node.NodeId), Encode(node.ToolTip));
+                if (node.MightHaveChildren && children.Count == 0)
+                    WriteEventButton(writer, "+", ExpandEvent, ClientID, node.NodeId, true);
+                if (node.IconUrl == "checked")
+                    writer.Write("[default] ");
+                WriteEventButton(writer, node.Text, SelectEvent, ClientID, node.NodeId, true);
+                foreach (MenuCommand command in node.ContextMenu)
+                    command.Render(writer, ClientID, node.NodeId);
+                string message;
+                if (model.Messages.TryGetValue(node.NodeId, out message))
+                    writer.Write(" <span class=\"message\">{0}</span>", Encode(message));
+                RenderNodes(writer, model, children, node.IsSortedByText);
+                writer.Write("</li>");
+            }
+            writer.Write("</ul>");
+        }
+    }
+}
