@@ -92,7 +92,11 @@ namespace Welririx.UI.Web.Controls
                     Applet.VContext.SourceID = parts.Length > 1 ? parts[1] : null;
                     Control source = VisualApplet.Find(this, c => c.ClientID == Applet.VContext.SourceID);
                     if (source is Tree)
+                    {
                         Applet.ControlValues[source.ClientID] = new TreeSelectionState(argument);
+                        if (parts[0] != ((Tree)source).ExpandEvent)
+                            TreeModel((Tree)source).Selected = argument;
+                    }
                     VisualApplet target = Target(source) ?? Applet;
                     target.RunRetrieveState();
                     if (parts[0] == "__msgbox")
