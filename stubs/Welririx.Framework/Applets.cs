@@ -117,33 +117,54 @@ namespace Welririx.UI.Web
             }
             Result result = applet.SetDefaultValues();
             if (result.IsSuccess)
-                result = (Result)FindOverload(applet, "InitView", args).Invoke(applet, args ?? new object[0]);
+                result = (Result)FindOverload(applet, "InitView", ref args).Invoke(applet, args);
             if (result != null && result.HasFailed)
                 throw new ResultException(result);
             return applet;
         }
 
-        private static MethodInfo FindOverload(object target, string name, object[] args)
+        /// <summary>The overload of the method that fits the arguments; text arguments (from a URL) are converted.</summary>
+        private static MethodInfo FindOverload(object target, string name, ref object[] args)
         {
             int count = args == null ? 0 : args.Length;
             MethodInfo best = null;
+            object[] bestArgs = null;
             int bestScore = -1;
             foreach (MethodInfo m in target.GetType().GetMethods().Where(x => x.Name == name && x.GetParameters().Length == count))
             {
                 ParameterInfo[] ps = m.GetParameters();
+                object[] converted = new object[count];
                 int score = 0;
                 bool fits = true;
-                for (int i = 0; i < count; i++)
+                for (int i = 0; i < count && fits; i++)
                 {
-                    if (args[i] == null) continue;
-                    if (!ps[i].ParameterType.IsInstanceOfType(args[i])) { fits = false; break; }
-                    if (ps[i].ParameterType == args[i].GetType()) score++;
+                    converted[i] = args[i];
+                    Type type = ps[i].ParameterType;
+                    if (args[i] == null || type.IsInstanceOfType(args[i]))
+                        score += args[i] != null && type == args[i].GetType() ? 2 : 0;
+                    else
+                        fits = TryConvert(args[i] as string, type, out converted[i]);
                 }
-                if (fits && score > bestScore) { best = m; bestScore = score; }
+                if (fits && score > bestScore) { best = m; bestScore = score; bestArgs = converted; }
             }
             if (best == null)
                 throw new MissingMethodException(target.GetType().FullName, name);
+            args = bestArgs;
             return best;
+        }
+
+        private static bool TryConvert(string text, Type type, out object value)
+        {
+            value = null;
+            try
+            {
+                if (text == null) return false;
+                value = type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (FormatException) { return false; }
+            catch (ArgumentException) { return false; }
+            catch (InvalidCastException) { return false; }
         }
 
         internal Result RunInitialLoad() { Loaded = true; return InitialLoad(); }
@@ -351,8 +372,11 @@ namespace Welririx.UI.Web
 
         public Result OpenModalWindow(string url, int width, int height, string title)
         {
+            WindowTitle = title;
             return OpenWindow(url, width, height);
         }
+
+        internal string WindowTitle { get; set; }
 
         /// <summary>Closes this applet's window; the parent's page shows again once its delegate has run.</summary>
         public Result CloseView()
@@ -449,7 +473,7 @@ namespace Welririx.UI.Web
 
         public Result CallChildApplet(VisualDelegate child, string methodName, params object[] args)
         {
-            MethodInfo method = FindOverload(child.Applet, methodName, args);
+            MethodInfo method = FindOverload(child.Applet, methodName, ref args);
             return (Result)method.Invoke(child.Applet, args);
         }
 
@@ -465,7 +489,7 @@ namespace Welririx.UI.Web
             Children.Add(child);
             Result result = child.SetDefaultValues();
             if (result.IsSuccess)
-                result = (Result)FindOverload(child, "InitView", initArgs).Invoke(child, initArgs);
+                result = (Result)FindOverload(child, "InitView", ref initArgs).Invoke(child, initArgs);
             return result;
         }
 

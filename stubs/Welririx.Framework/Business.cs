@@ -44,7 +44,7 @@ namespace Welririx.Core.Business
             return value is DBNull ? null : value;
         }
 
-        protected string GetString(string column) { return Get(column) == null ? null : Convert.ToString(Get(column)); }
+        protected string GetString(string column) { return Get(column) == null ? NullDefault.StringDefault : Convert.ToString(Get(column)); }
         protected int GetInt(string column) { return Get(column) == null ? 0 : Convert.ToInt32(Get(column)); }
         protected bool GetBool(string column) { return "Y".Equals(Get(column)); }
 

@@ -68,6 +68,7 @@ namespace Welririx.UI.Web.Controls
             if (type == MessageBoxType.YESNO) shown.AddRange(new[] { MessageBoxButton.YES, MessageBoxButton.NO });
             if (type == MessageBoxType.YesNo) shown.AddRange(new[] { MessageBoxButton.Yes, MessageBoxButton.No });
             shown.AddRange(buttons ?? new MessageBoxButton[0]);
+            if (shown.Count == 0) shown.Add(MessageBoxButton.OK);
             Buttons = shown.Distinct().ToArray();
         }
 

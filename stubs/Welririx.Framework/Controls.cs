@@ -91,7 +91,9 @@ namespace Welririx.UI.Web.Controls
             get { return Text; }
             set
             {
-                if (value is DateTime)
+                if (value is DateTime && (DateTime)value == DateTime.MinValue)
+                    Text = "";
+                else if (value is DateTime)
                     Text = ((DateTime)value).ToString(FormatType == "DateTime" ? "yyyy-MM-dd HH:mm" : "yyyy-MM-dd", CultureInfo.InvariantCulture);
                 else
                     Text = Convert.ToString(value, CultureInfo.InvariantCulture);
@@ -382,12 +384,16 @@ namespace Welririx.UI.Web.Controls
 
     public class GridColumn : WebControlBase
     {
+        public string Text { get; set; }
+        public string DataField { get; set; }
         public DataType DataType { get; set; }
         public bool HideAlways { get; set; }
-        public Grid ParentGrid { get; internal set; }
+        public Grid ParentGrid { get { return Parent as Grid; } }
         public string Bind { get; set; }
+        public string Field { get { return DataField ?? ID; } }
     }
 
+    /// <summary>A table of rows from its state's data source; a row is chosen with its check box.</summary>
     public class Grid : WebControlBase, IValueControl
     {
         private GridState state;
@@ -397,7 +403,31 @@ namespace Welririx.UI.Web.Controls
         public string EmptyMessage { get; set; }
         public object Value { get { return State; } set { } }
         public void AddData(DataTable data) { State.AddData(data); }
-        public void ReadPosted(NameValueCollection form) { throw new NotImplementedException(); }
+
+        public void ReadPosted(NameValueCollection form)
+        {
+            State.Select(form.GetValues(ClientID));
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            List<GridColumn> shown = Columns.Where(c => !c.HideAlways).ToList();
+            writer.Write("<table class=\"grid\" id=\"{0}\"><tr><th></th>", ClientID);
+            foreach (GridColumn column in shown)
+                writer.Write("<th>{0}</th>", Encode(column.Text ?? column.ID));
+            writer.Write("</tr>");
+            List<GridState.GridRow> rows = State.Rows;
+            for (int i = 0; i < rows.Count; i++)
+            {
+                writer.Write("<tr data-key=\"{0}\"><td><input type=\"checkbox\" name=\"{1}\" value=\"{2}\"/></td>", Encode(rows[i].Key), ClientID, i);
+                foreach (GridColumn column in shown)
+                    writer.Write("<td>{0}</td>", Encode(rows[i].Cells[column.ID].Value));
+                writer.Write("</tr>");
+            }
+            if (rows.Count == 0 && !string.IsNullOrEmpty(EmptyMessage))
+                writer.Write("<tr><td colspan=\"{0}\" class=\"empty\">{1}</td></tr>", shown.Count + 1, Encode(EmptyMessage));
+            writer.Write("</table>");
+        }
     }
 
     /// <summary>The client state of a grid: its data, the rows the user selected, added, changed or deleted.</summary>
@@ -431,27 +461,75 @@ namespace Welririx.UI.Web.Controls
                 Cells = new GridCellList();
             }
 
+            public object Key { get; internal set; }
             public GridCellList Cells { get; private set; }
         }
 
         private readonly Grid grid;
+        private readonly List<int> selected = new List<int>();
 
         public GridState(Grid grid)
         {
             this.grid = grid;
+            DeletedKeys = new ArrayList();
         }
 
         public string ID { get { return grid.ClientID; } }
         public object DataSource { get; set; }
-        public object SelectedKey { get; set; }
-        public List<GridRow> SelectedRows { get { throw new NotImplementedException(); } }
+
+        /// <summary>The data source's rows, a cell a column (by its field); the key is the first column's.</summary>
+        public List<GridRow> Rows
+        {
+            get
+            {
+                List<GridRow> rows = new List<GridRow>();
+                IEnumerable items = DataSource is DataTable ? ((DataTable)DataSource).DefaultView : DataSource as IEnumerable;
+                if (items == null) return rows;
+                foreach (object item in items)
+                {
+                    GridRow row = new GridRow();
+                    foreach (GridColumn column in grid.Columns)
+                        row.Cells.Add(column.ID, FieldOf(item, column.Field));
+                    row.Key = grid.Columns.Count > 0 ? row.Cells[0].Value : null;
+                    rows.Add(row);
+                }
+                return rows;
+            }
+        }
+
+        private static object FieldOf(object item, string field)
+        {
+            if (item is DataRowView)
+                return ((DataRowView)item).Row.Table.Columns.Contains(field) ? ((DataRowView)item)[field] : null;
+            System.Reflection.PropertyInfo property = item.GetType().GetProperty(field);
+            return property == null ? null : property.GetValue(item, null);
+        }
+
+        internal void Select(string[] indexes)
+        {
+            selected.Clear();
+            if (indexes != null)
+                selected.AddRange(indexes.Select(i => int.Parse(i, CultureInfo.InvariantCulture)));
+        }
+
+        public object SelectedKey { get { return SelectedRows.Select(r => r.Key).FirstOrDefault(); } }
+
+        public List<GridRow> SelectedRows
+        {
+            get
+            {
+                List<GridRow> rows = Rows;
+                return selected.Where(i => i < rows.Count).Select(i => rows[i]).ToList();
+            }
+        }
+
         public ICollection UpdatedRows { get { throw new NotImplementedException(); } }
         public IEnumerable AddedRows { get { throw new NotImplementedException(); } }
-        public IList DeletedKeys { get { throw new NotImplementedException(); } }
+        public IList DeletedKeys { get; private set; }
         public GridColumnList Columns { get { return new GridColumnList(grid); } }
-        public Welririx.Core.Result Refresh(bool x) { throw new NotImplementedException(); }
+        public Welririx.Core.Result Refresh(bool x) { return Welririx.Core.Result.Success; }
         public void AddData(object data) { DataSource = data; }
-        public void ClearSelections() { throw new NotImplementedException(); }
+        public void ClearSelections() { selected.Clear(); }
     }
 
     public class GridColumnList : IEnumerable
@@ -466,6 +544,24 @@ namespace Welririx.UI.Web.Controls
         public GridColumn this[int index] { get { return grid.Columns[index]; } }
         public GridColumn this[string id] { get { return grid.Columns.First(c => c.ID == id); } }
         public IEnumerator GetEnumerator() { return grid.Columns.GetEnumerator(); }
+    }
+
+    /// <summary>Places a child applet (by moniker) with the view that holds this control, as the view is shown.</summary>
+    public class AppletHost : WebControlBase
+    {
+        public string Moniker { get; set; }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            Page page = Page as Page;
+            if (page != null && page.Applet != null && page.Applet.FindChild(Moniker) == null)
+                page.Applet.AddChildAppletEx(null, Moniker, ClientID, null);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+        }
     }
 
     /// <summary>The value of a Tree: the node an event concerns.</summary>

@@ -76,6 +76,8 @@ namespace Welririx.UI.Web.Controls
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            foreach (Grid grid in VisualApplet.All<Grid>(this))
+                grid.State.DataSource = Applet.GetStateValue("Welririx.Grid." + grid.ClientID);
             Result result = null;
             try
             {
@@ -127,10 +129,11 @@ namespace Welririx.UI.Web.Controls
             catch (Exception ex)
             {
                 while (ex is TargetInvocationException && ex.InnerException != null) ex = ex.InnerException;
+                Console.Error.WriteLine(ex);
                 result = new Result(-1, ResultSeverity.Error, ex);
             }
-            if (result != null && result.HasFailed)
-                AddCommand(new CmdShowMessageBox(result.Message, CmdShowMessageBox.MessageBoxType.Error, null));
+            if (result != null && (result.HasFailed || result.Severity == ResultSeverity.Info || result.Severity == ResultSeverity.Warning))
+                AddCommand(new CmdShowMessageBox(result.Message, result.HasFailed ? CmdShowMessageBox.MessageBoxType.Error : CmdShowMessageBox.MessageBoxType.Information, null));
             VisualApplet show = Context.Items["Welririx.Show"] as VisualApplet;
             if (show != null && show != Applet)
                 Response.Redirect(show.ViewUrl + "?aid=" + show.Id, true);
@@ -171,8 +174,17 @@ namespace Welririx.UI.Web.Controls
             {
                 object component;
                 PropertyInfo property = Bound(control, out component);
-                if (property != null && property.CanWrite && control.Value != null)
-                    property.SetValue(component, Convert.ChangeType(control.Value, property.PropertyType), null);
+                if (property == null || !property.CanWrite || control.Value == null)
+                    continue;
+                Type type = property.PropertyType;
+                if (control.Value is string && type != typeof(string))
+                {
+                    string text = ((string)control.Value).Trim();
+                    if (text.Length == 0) continue;
+                    property.SetValue(component, type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture), null);
+                }
+                else
+                    property.SetValue(component, Convert.ChangeType(control.Value, type, System.Globalization.CultureInfo.InvariantCulture), null);
             }
         }
 
@@ -207,8 +219,11 @@ namespace Welririx.UI.Web.Controls
                 if (message != null)
                     messages.AppendFormat("<div class=\"pagemessage\"><b>{0}</b> {1}</div>", HttpUtility.HtmlEncode(message.Header), HttpUtility.HtmlEncode(message.Message));
             }
+            foreach (Grid grid in VisualApplet.All<Grid>(this))
+                Applet.SaveStateValue("Welririx.Grid." + grid.ClientID, grid.State.DataSource);
             foreach (Tree tree in VisualApplet.All<Tree>(this))
                 tree.Model = TreeModel(tree);
+            HeaderTitle = HeaderTitle ?? Applet.WindowTitle;
             if (Form != null)
             {
                 Form.Action = Applet.ViewUrl + "?aid=" + Applet.Id;

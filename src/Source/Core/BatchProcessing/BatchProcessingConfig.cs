@@ -9,7 +9,7 @@ namespace Welririx.Core.ConfigurationNew.Derived.BatchProcessing
     public class BatchProcessingConfig
     {
         /// <summary>Which task calendar a task type serves; None: not a calendar task.</summary>
-        public enum UseCalendarType { None = 0, All = -1 }
+        public enum UseCalendarType { None = 0, Billing = 1, All = -1 }
 
         public BatchProcessingConfig(string path)
         {

@@ -1334,7 +1334,7 @@ namespace Welririx.Core.BatchProcessing
             Result oResult = Result.Success;
             try
             {
-                if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("Yes"))
+                if (obj.Length > 0 && Converter.CastToString(obj[0]).Equals("YES"))
                 {
                     TreeSelectionState oState = this.GetControlValue(BatchProcessingApplet.m_TreeID) as TreeSelectionState;
                     string selectedNodeId = oState.ActionNodeId;
@@ -1945,7 +1945,7 @@ namespace Welririx.Core.BatchProcessing
                         {
                             oResult += oTask.Update();
                         }
-                        string stringID = String.Join(", ", strNodeIdTokens, 0, strNodeIdTokens.Length - 1);
+                        string stringID = String.Join(",", strNodeIdTokens, 0, strNodeIdTokens.Length - 1);
 
                         TreeNodeWeb oNodeWeb = new TreeNodeWeb(stringID + "," + oTask.TaskKey, oTask.TaskName);
                         oNodeWeb.IconUrl = @"none";

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" %>
+<wx:Label id="lblCalendar" runat="server" Text="The task calendar gives this task's conditions." />
