@@ -53,6 +53,11 @@ namespace Welririx.Core.Business
             return Get(column) == null ? DateTime.MinValue : DateTime.Parse(GetString(column), CultureInfo.InvariantCulture);
         }
 
+        protected DateTime? GetNullableDate(string column)
+        {
+            return Get(column) == null ? (DateTime?)null : GetDate(column);
+        }
+
         protected void Set(string column, object value)
         {
             row[column] = CDBProvider.ToDb(value);
@@ -184,6 +189,7 @@ namespace Welririx.Core.Business
         public IAccessUser User { get; set; }
         public bool AutoLoad { get; set; }
         public int Count { get { return Items.Count; } }
+        public object First { get { return Items.Count == 0 ? null : Items[0]; } }
 
         protected T New()
         {

@@ -102,9 +102,29 @@ namespace Welririx.Core.BatchProcessing
             return schedule == null ? Result.NoDataFound : Result.Success;
         }
 
+        /// <summary>The task's last log entry, as the batch manager shows its entries.</summary>
         public Result ConvertLogToTaskProxy(ref IBatchTaskProxy proxy)
         {
-            throw new NotImplementedException();
+            TaskLogCollection logs = new TaskLogCollection { User = User };
+            DBOperativeCollection where = new DBOperativeCollection();
+            where.Add(new IDOperativeByCommonID("Core.BatchProcessing", "TaskLog.Schedule.Task", ComparisonOperator.Equal, TaskKey));
+            DBOperativeCollection order = new DBOperativeCollection();
+            order.Add(new IDOperativeByCommonID("Core.BatchProcessing", "TaskLog.TaskLogKey", OrderByDirection.Descending));
+            Result result = logs.Load(where, order);
+            if (!result.IsSuccess || result.IsNoDataFound)
+                return result;
+            TaskLog log = (TaskLog)logs.First;
+            proxy = new BatchTaskProxy
+            {
+                TaskID = TaskKey,
+                TaskName = TaskName,
+                ScheduleKey = log.ScheduleKey,
+                Started = log.Started,
+                Completed = log.Completed,
+                LastInvocationStatus = log.Status.ToString(),
+                CreatedBy = log.CreatedBy
+            };
+            return result;
         }
     }
 
@@ -136,7 +156,7 @@ namespace Welririx.Core.BatchProcessing
 
         public void AddLogEntry(string message)
         {
-            throw new NotImplementedException();
+            new TaskLog { User = User, ScheduleKey = ScheduleKey, Message = message, Started = DateTime.Now, CreatedBy = (User ?? Welririx.Core.AccessControl.AccessUser.Current).UserName }.Add();
         }
     }
 
@@ -179,6 +199,12 @@ namespace Welririx.Core.BatchProcessing
         public TaskLog() : base("TASKLOG") { }
 
         public int TaskLogKey { get { return Key; } set { Key = value; } }
+        public int ScheduleKey { get { return GetInt("SCHEDULE"); } set { Set("SCHEDULE", value); } }
+        public BatchTaskLastInvocationStatus Status { get { return (BatchTaskLastInvocationStatus)GetInt("STATUS"); } set { Set("STATUS", value); } }
+        public string Message { get { return GetString("MESSAGE"); } set { Set("MESSAGE", value); } }
+        public DateTime? Started { get { return GetNullableDate("STARTED"); } set { Set("STARTED", value); } }
+        public DateTime? Completed { get { return GetNullableDate("COMPLETED"); } set { Set("COMPLETED", value); } }
+        public string CreatedBy { get { return GetString("CREATEDBY"); } set { Set("CREATEDBY", value); } }
     }
 
     public class TaskLogCollection : BusinessCollection<TaskLog>, ITaskLogCollection
