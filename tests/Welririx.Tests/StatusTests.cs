@@ -1,0 +1,88 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Welririx.Core.BatchProcessing;
+using Xunit;
+
+namespace Welririx.Tests
+{
+    [Collection("web")]
+    public class StatusTests
+    {
+        private readonly WebHostFixture web;
+
+        public StatusTests(WebHostFixture web)
+        {
+            this.web = web;
+        }
+
+        private static string Rows(string html)
+        {
+            return string.Join(";", Regex.Matches(html, "<tr data-key=\"([^\"]*)\">").Cast<Match>().Select(m => m.Groups[1].Value));
+        }
+
+        private Browser Queue(Server server, params Task[] tasks)
+        {
+            Browser browser = web.NewBrowser();
+            browser.Open("/");
+            browser.Node("OnTreeNeedsChildren", TestData.Node(server));
+            foreach (Task task in tasks)
+            {
+                browser.Node("OnTreeSelect", TestData.Node(server, task));
+                browser.Post("OnRun|button2|");
+            }
+            return browser;
+        }
+
+        [Fact]
+        public void TheServerStatusListsItsEntriesAndTheScheduleStatusThoseOfTheTask()
+        {
+            Server server = TestData.AddServer("status");
+            Task first = TestData.AddTask(server, "first", BatchScheduleStatus.Scheduled);
+            Task second = TestData.AddTask(server, "second", BatchScheduleStatus.Scheduled);
+            Browser browser = Queue(server, first, second);
+
+            browser.Node("OnShowServerStatus", TestData.Node(server));
+            Assert.Equal(first.TaskKey + ";" + second.TaskKey, Rows(browser.Html));
+            Assert.Contains("<th>Position</th>", browser.Html);
+
+            browser = Queue(server);
+            browser.Node("OnShowScheduleStatus", TestData.Node(server, second));
+            Assert.Equal(second.TaskKey.ToString(), Rows(browser.Html));
+            browser.Post("OnRefresh|btnRefresh|");
+            Assert.Equal(second.TaskKey.ToString(), Rows(browser.Html));
+        }
+
+        [Fact]
+        public void AScheduleTheBatchManagerDoesNotHaveShowsItsLastLogOrThatItNeverRan()
+        {
+            Server server = TestData.AddServer("log");
+            Task never = TestData.AddTask(server, "never", BatchScheduleStatus.Scheduled);
+            Task ran = TestData.AddTask(server, "ran", BatchScheduleStatus.Scheduled);
+            ran.Schedule[0].AddLogEntry("done");
+            Browser browser = Queue(server);
+
+            browser.Node("OnShowScheduleStatus", TestData.Node(server, never));
+            Assert.Contains("The task never has not run yet.", browser.Html);
+
+            browser = Queue(server);
+            browser.Node("OnShowScheduleStatus", TestData.Node(server, ran));
+            Assert.Equal(ran.TaskKey.ToString(), Rows(browser.Html));
+            Assert.Contains("<th>Last run</th>", browser.Html);
+            Assert.DoesNotContain("<th>Position</th>", browser.Html);
+        }
+
+        [Fact]
+        public void TheOverallStatusIsTheDefaultServers()
+        {
+            Server server = TestData.AddServer("default");
+            server.IsDefault = true;
+            server.Update();
+            Task task = TestData.AddTask(server, "on default", BatchScheduleStatus.Scheduled);
+            Browser browser = Queue(server, task);
+
+            browser.Post("OnCheckBatchManagerStatus|button3|");
+
+            Assert.Equal(task.TaskKey.ToString(), Rows(browser.Html));
+        }
+    }
+}
