@@ -110,11 +110,7 @@ namespace Welririx.UI.Web
             VisualApplet applet = (VisualApplet)ComponentFactory.Create(moniker, AccessUser.Current);
             applet.Parent = parent;
             if (parent != null)
-            {
                 parent.Children.Add(applet);
-                applet.Page = parent.Page;
-                applet.VContext = parent.VContext;
-            }
             Result result = applet.SetDefaultValues();
             if (result.IsSuccess)
                 result = (Result)FindOverload(applet, "InitView", ref args).Invoke(applet, args);
@@ -557,20 +553,5 @@ namespace Welririx.UI.Web
         {
             return new Welririx.Core.Configuration.EnumerationUtil(enumType);
         }
-    }
-}
-
-namespace Welririx.Search
-{
-    using Welririx.UI.Web;
-
-    public abstract class SearchApplet : VisualApplet
-    {
-        public string DefaultTitle { get; set; }
-        public Result InitView(bool flag) { throw new NotImplementedException(); }
-        public Result InitView(bool flag, string viewUrl) { throw new NotImplementedException(); }
-        protected virtual Result PerformSearch(DBOperativeCollection wheres, bool substitute) { throw new NotImplementedException(); }
-        public Result PerformSearch() { throw new NotImplementedException(); }
-        public Result AddExpireOperative(DBOperativeCollection ops, string productFamily, string commonID, string field) { throw new NotImplementedException(); }
     }
 }

@@ -317,8 +317,8 @@ namespace Welririx.UI.Web.Controls
             writer.Write("<span class=\"button\" id=\"{0}\">", ClientID);
             if (!string.IsNullOrEmpty(Event))
                 WriteEventButton(writer, Text, Event, ClientID, "", Enabled);
-            else if (!string.IsNullOrEmpty(Text))
-                writer.Write("<b>{0}</b>", Encode(Text));
+            else if (!string.IsNullOrEmpty(Text) || PredefinedType != PredefinedButtons.None)
+                writer.Write("<b>{0}:</b>", Encode(Text ?? PredefinedType.ToString()));
             foreach (MenuCommand command in contextMenu)
                 command.Render(writer, ClientID, "");
             writer.Write("</span> ");
@@ -355,6 +355,27 @@ namespace Welririx.UI.Web.Controls
         }
 
         public ButtonList Items { get; private set; }
+
+        /// <summary>What the bar shows (kept between events): a button's id, text, event, type and menu.</summary>
+        internal List<string[]> Describe()
+        {
+            return Items.Buttons.Select(b => new[] { b.ID, b.Text, b.Event, b.PredefinedType.ToString() }
+                .Concat(b.ContextMenu.SelectMany(m => new[] { m.Text, m.Handler })).ToArray()).ToList();
+        }
+
+        internal void Restore(List<string[]> buttons)
+        {
+            foreach (Button button in Items.Buttons.ToList())
+                Controls.Remove(button);
+            Items.Buttons.Clear();
+            foreach (string[] d in buttons)
+            {
+                Button button = new Button { ID = d[0], Text = d[1], Event = d[2], PredefinedType = (Button.PredefinedButtons)Enum.Parse(typeof(Button.PredefinedButtons), d[3]) };
+                for (int i = 4; i < d.Length; i += 2)
+                    button.ContextMenu.Add(new MenuCommand(d[i], d[i + 1]));
+                Items.AddButtonAt(Items.Buttons.Count, button);
+            }
+        }
 
         protected override void AddedControl(Control control, int index)
         {
@@ -402,6 +423,12 @@ namespace Welririx.UI.Web.Controls
         public GridState State { get { return state ?? (state = new GridState(this)); } }
         public string EmptyMessage { get; set; }
         public object Value { get { return State; } set { } }
+
+        /// <summary>The collection a search loads into the grid.</summary>
+        public string Moniker { get; set; }
+
+        /// <summary>The applet method a row's delete button calls (the key goes to DeletedKeys).</summary>
+        public string DeleteEvent { get; set; }
         public void AddData(DataTable data) { State.AddData(data); }
 
         public void ReadPosted(NameValueCollection form)
@@ -419,9 +446,16 @@ namespace Welririx.UI.Web.Controls
             List<GridState.GridRow> rows = State.Rows;
             for (int i = 0; i < rows.Count; i++)
             {
-                writer.Write("<tr data-key=\"{0}\"><td><input type=\"checkbox\" name=\"{1}\" value=\"{2}\"/></td>", Encode(rows[i].Key), ClientID, i);
+                writer.Write("<tr data-key=\"{0}\"><td><input type=\"checkbox\" name=\"{1}\" value=\"{2}\"{3}/></td>", Encode(rows[i].Key), ClientID, i,
+                    State.IsSelected(i) ? " checked=\"checked\"" : "");
                 foreach (GridColumn column in shown)
                     writer.Write("<td>{0}</td>", Encode(rows[i].Cells[column.ID].Value));
+                if (!string.IsNullOrEmpty(DeleteEvent))
+                {
+                    writer.Write("<td>");
+                    WriteEventButton(writer, "Delete", DeleteEvent, ClientID, Convert.ToString(rows[i].Key, CultureInfo.InvariantCulture), true);
+                    writer.Write("</td>");
+                }
                 writer.Write("</tr>");
             }
             if (rows.Count == 0 && !string.IsNullOrEmpty(EmptyMessage))
@@ -474,8 +508,18 @@ namespace Welririx.UI.Web.Controls
             DeletedKeys = new ArrayList();
         }
 
+        private object dataSource;
+
         public string ID { get { return grid.ClientID; } }
-        public object DataSource { get; set; }
+
+        /// <summary>The rows shown; new rows drop the selection.</summary>
+        public object DataSource
+        {
+            get { return dataSource; }
+            set { dataSource = value; selected.Clear(); }
+        }
+
+        internal bool IsSelected(int index) { return selected.Contains(index); }
 
         /// <summary>The data source's rows, a cell a column (by its field); the key is the first column's.</summary>
         public List<GridRow> Rows

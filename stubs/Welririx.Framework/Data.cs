@@ -13,7 +13,7 @@ using Welririx.Core.ServerApplication;
 
 namespace Welririx.Core.Data
 {
-    public enum ComparisonOperator { Equal, EqualsTo, Like, HasData, NotIn, GreaterThanOrEqual }
+    public enum ComparisonOperator { Equal, EqualsTo, Like, HasData, NotIn, GreaterThanOrEqual, LessThan }
 
     public enum OrderByDirection { Ascending, Descending }
 
@@ -50,6 +50,9 @@ namespace Welririx.Core.Data
         public ComparisonOperator? Operator { get; private set; }
         public object Value { get; private set; }
         public OrderByDirection? Direction { get; private set; }
+
+        /// <summary>The rows the path does not lead to.</summary>
+        internal bool Negated { get; set; }
     }
 
     public class DBSubQuery
@@ -297,7 +300,7 @@ namespace Welririx.Core.Data
             if (operatives != null)
                 foreach (IDOperativeByCommonID op in operatives)
                     if (op.Operator.HasValue)
-                        conditions.Add(Condition(table, alias, op));
+                        conditions.Add((op.Negated ? "NOT " : "") + "(" + Condition(table, alias, op) + ")");
             return string.Join(" AND ", conditions.ToArray());
         }
 
@@ -360,6 +363,8 @@ namespace Welririx.Core.Data
                     return "LIKE " + Parameter(op.Value, columnType);
                 case ComparisonOperator.GreaterThanOrEqual:
                     return ">= " + Parameter(op.Value, columnType);
+                case ComparisonOperator.LessThan:
+                    return "< " + Parameter(op.Value, columnType);
                 default:
                     return "= " + Parameter(op.Value, columnType);
             }

@@ -2,6 +2,7 @@
 // the applet method an event names, applies the commands it issued, and renders. Plus the start handler.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -61,6 +62,16 @@ namespace Welririx.UI.Web.Controls
             Attach(applet);
             foreach (var swap in applet.Swaps.ToList())
                 new CmdSwapView(swap.Key, swap.Value).Load(this);
+            foreach (DropDownBox box in VisualApplet.All<DropDownBox>(this))
+            {
+                List<DropDownItem> items = applet.GetStateValue("Welririx.Items." + box.ClientID) as List<DropDownItem>;
+                if (items != null) { box.Items.Clear(); box.Items.AddRange(items); }
+            }
+            foreach (NavigationBar bar in VisualApplet.All<NavigationBar>(this))
+            {
+                List<string[]> buttons = applet.GetStateValue("Welririx.NavBar." + bar.ClientID) as List<string[]>;
+                if (buttons != null) bar.Restore(buttons);
+            }
         }
 
         private void Attach(VisualApplet applet)
@@ -93,6 +104,8 @@ namespace Welririx.UI.Web.Controls
                     string argument = parts.Length > 2 ? parts[2] : null;
                     Applet.VContext.SourceID = parts.Length > 1 ? parts[1] : null;
                     Control source = VisualApplet.Find(this, c => c.ClientID == Applet.VContext.SourceID);
+                    if (source is Grid && argument != "")
+                        ((Grid)source).State.DeletedKeys.Add(argument);
                     if (source is Tree)
                     {
                         Applet.ControlValues[source.ClientID] = new TreeSelectionState(argument);
@@ -221,6 +234,10 @@ namespace Welririx.UI.Web.Controls
             }
             foreach (Grid grid in VisualApplet.All<Grid>(this))
                 Applet.SaveStateValue("Welririx.Grid." + grid.ClientID, grid.State.DataSource);
+            foreach (DropDownBox box in VisualApplet.All<DropDownBox>(this))
+                Applet.SaveStateValue("Welririx.Items." + box.ClientID, box.Items.ToList());
+            foreach (NavigationBar bar in VisualApplet.All<NavigationBar>(this))
+                Applet.SaveStateValue("Welririx.NavBar." + bar.ClientID, bar.Describe());
             foreach (Tree tree in VisualApplet.All<Tree>(this))
                 tree.Model = TreeModel(tree);
             HeaderTitle = HeaderTitle ?? Applet.WindowTitle;

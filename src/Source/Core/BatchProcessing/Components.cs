@@ -200,7 +200,14 @@ namespace Welririx.Core.BatchProcessing
 
         public int TaskLogKey { get { return Key; } set { Key = value; } }
         public int ScheduleKey { get { return GetInt("SCHEDULE"); } set { Set("SCHEDULE", value); } }
-        public BatchTaskLastInvocationStatus Status { get { return (BatchTaskLastInvocationStatus)GetInt("STATUS"); } set { Set("STATUS", value); } }
+        /// <summary>Kept by name: the log is searched by the status's name.</summary>
+        public BatchTaskLastInvocationStatus Status
+        {
+            get { return (BatchTaskLastInvocationStatus)Enum.Parse(typeof(BatchTaskLastInvocationStatus), GetString("STATUS") == "" ? "NotRun" : GetString("STATUS")); }
+            set { Set("STATUS", value.ToString()); }
+        }
+
+        public string TaskName { get { return Reference<Schedule>("SCHEDULE").Task.TaskName; } }
         public string Message { get { return GetString("MESSAGE"); } set { Set("MESSAGE", value); } }
         public DateTime? Started { get { return GetNullableDate("STARTED"); } set { Set("STARTED", value); } }
         public DateTime? Completed { get { return GetNullableDate("COMPLETED"); } set { Set("COMPLETED", value); } }

@@ -186,9 +186,9 @@ namespace Welririx.Core.BatchProcessing
 
             if (r.IsSuccess && (sInfoTaskLog != null))
             {
-                tableLockquery = " delete ";
+                tableLockquery = " delete from ";
                 tableLockquery = tableLockquery + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name;
-                tableLockquery = tableLockquery + " where tasklogkey in ( select top 1000 tasklogkey from " + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name + ") ";
+                tableLockquery = tableLockquery + " where tasklogkey in ( select tasklogkey from " + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name + " limit 1000) ";
             }
 
             if (r.IsSuccess)

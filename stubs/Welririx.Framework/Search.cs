@@ -1,0 +1,74 @@
+// Stand-in for the Welririx search applet (Welririx.Search): a search window (its own page, Views/Search.aspx)
+// with a navigation bar, a search view of the caller's and a result grid loaded from the grid's collection.
+using System;
+using System.Linq;
+using Welririx.Core;
+using Welririx.Core.Business;
+using Welririx.Core.Data;
+using Welririx.Core.ServerApplication;
+using Welririx.UI.Web;
+using Welririx.UI.Web.Controls;
+
+namespace Welririx.Search
+{
+    public abstract class SearchApplet : VisualApplet
+    {
+        public string DefaultTitle { get; set; }
+
+        public Result InitView(bool flag)
+        {
+            return InitView(flag, null);
+        }
+
+        /// <summary>Opens the search window with the search view; flag: search as it opens.</summary>
+        public Result InitView(bool flag, string viewUrl)
+        {
+            SaveStateValue("Welririx.Search.OnOpen", flag);
+            if (viewUrl != null)
+                SwapView("SearchView", viewUrl);
+            return OpenModalWindow(VContext.AppPath + "/Welririx/Search.aspx", 800, 600, DefaultTitle);
+        }
+
+        protected override Result InitialLoad()
+        {
+            return GetStateValue<bool>("Welririx.Search.OnOpen") ? PerformSearch() : base.InitialLoad();
+        }
+
+        public Result OnSearch()
+        {
+            return PerformSearch();
+        }
+
+        public Result PerformSearch()
+        {
+            return PerformSearch(null, false);
+        }
+
+        /// <summary>
+        /// Loads the grid's collection (its Moniker) with the operatives given and, unless they substitute for
+        /// them, the values of the bound search controls.
+        /// </summary>
+        protected virtual Result PerformSearch(DBOperativeCollection wheres, bool substitute)
+        {
+            Grid grid = All<Grid>(Page).First(g => g.Moniker != null);
+            string family = grid.Moniker.Substring("Welririx.".Length, grid.Moniker.LastIndexOf('.') - "Welririx.".Length);
+            DBOperativeCollection operatives = new DBOperativeCollection();
+            if (wheres != null)
+                operatives.AddRange(wheres);
+            if (!substitute)
+                foreach (EditBox box in All<EditBox>(Page).Where(b => !string.IsNullOrEmpty(b.Bind) && !string.IsNullOrEmpty(b.Text)))
+                    operatives.Add(new IDOperativeByCommonID(family, box.Bind, box.Text.Contains("%") ? ComparisonOperator.Like : ComparisonOperator.Equal, box.Text));
+            object collection = ComponentFactory.Create(grid.Moniker, CurrentUser);
+            Result result = (Result)collection.GetType().GetMethod("Load", new[] { typeof(DBOperativeCollection) }).Invoke(collection, new object[] { operatives });
+            grid.State.DataSource = ((System.Collections.IEnumerable)collection).Cast<object>().ToList();
+            return result;
+        }
+
+        /// <summary>Leaves out what expired before today (path.field); what has no expiry date stays.</summary>
+        public Result AddExpireOperative(DBOperativeCollection ops, string productFamily, string commonID, string field)
+        {
+            ops.Add(new IDOperativeByCommonID(productFamily, commonID + "." + field, ComparisonOperator.LessThan, DateTime.Today) { Negated = true });
+            return Result.Success;
+        }
+    }
+}
