@@ -48,6 +48,22 @@ namespace Welririx.Examples
             return InitView(condition);
         }
 
+        /// <summary>The task calendar's forms: a job's conditions when a saved job is given.</summary>
+        public Result InitView(string condition, int mode, IJob job)
+        {
+            Result result = InitView(condition);
+            if (job != null)
+                foreach (IJobCondition jobCondition in job.Conditions)
+                    if (jobCondition.PropertyName == "DaysToKeep")
+                        Condition.DaysToKeep = int.Parse(jobCondition.Value, CultureInfo.InvariantCulture);
+            return result;
+        }
+
+        public Result InitView(string condition, int mode, IJob job, bool showDateFields, bool flag)
+        {
+            return InitView(condition, mode, job);
+        }
+
         public Result OnValidate()
         {
             if (Condition.DaysToKeep < 1)

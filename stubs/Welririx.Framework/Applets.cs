@@ -170,12 +170,14 @@ namespace Welririx.UI.Web
         /// <summary>Calls the public method an event names, with the event's argument where it takes one.</summary>
         internal Result Invoke(string method, string argument)
         {
-            MethodInfo m = GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length <= 1);
+            MethodInfo m = GetType().GetMethods().Where(x => x.Name == method).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
             if (m == null)
                 return new Result(-1, ResultSeverity.Error, "No event " + method);
-            object[] args = new object[0];
-            if (m.GetParameters().Length == 1)
-                args = m.GetParameters()[0].ParameterType == typeof(object[]) ? new object[] { new object[] { argument } } : new object[] { argument };
+            ParameterInfo[] ps = m.GetParameters();
+            object[] args = new object[ps.Length];
+            for (int i = 0; i < ps.Length; i++)
+                args[i] = i > 0 ? (ps[i].ParameterType.IsValueType ? Activator.CreateInstance(ps[i].ParameterType) : null)
+                    : ps[i].ParameterType == typeof(object[]) ? new object[] { argument } : (object)argument;
             return m.Invoke(this, args) as Result;
         }
 
@@ -529,14 +531,46 @@ namespace Welririx.UI.Web
 
     public abstract class ContainedVisualApplet : VisualApplet { }
 
+    /// <summary>An applet that views one record of a component at a time: next, previous, edit.</summary>
     public abstract class InfoViewerApplet : VisualApplet
     {
-        public virtual Result InfoEditButtonClicked(string editID) { throw new NotImplementedException(); }
-        public virtual Result InfoNextButtonClicked(object val, bool windowClosed) { throw new NotImplementedException(); }
-        public virtual Result InfoPreviousButtonClicked(object val, bool windowClosed) { throw new NotImplementedException(); }
-        public void InitInfoViewer(object key, string componentId) { throw new NotImplementedException(); }
+        private const string ComponentState = "Welririx.Info.Component";
+        private const string EditingState = "Welririx.Info.Editing";
+
+        /// <summary>True once Edit was pressed: the viewed fields can be changed.</summary>
+        public bool Editing { get { return GetStateValue<bool>(EditingState); } }
+
+        public void InitInfoViewer(object key, string componentId)
+        {
+            SaveStateValue(ComponentState, componentId);
+        }
+
+        public virtual Result InfoEditButtonClicked(string editID)
+        {
+            SaveStateValue(EditingState, true);
+            return Result.Success;
+        }
+
+        public virtual Result InfoNextButtonClicked(object val, bool windowClosed) { return Move(true); }
+        public virtual Result InfoPreviousButtonClicked(object val, bool windowClosed) { return Move(false); }
+
+        /// <summary>Loads the record with the next (or previous) key.</summary>
+        private Result Move(bool forward)
+        {
+            Welririx.Core.Business.BusinessComponent component = (Welririx.Core.Business.BusinessComponent)CompList.GetByID(GetStateValue<string>(ComponentState));
+            TableInfo table = component.Table;
+            object key = CurrentUser.GetProvider().Scalar(string.Format("SELECT {0}({1}) FROM {2} WHERE {1} {3} @key",
+                forward ? "MIN" : "MAX", table.Key, table.FullName, forward ? ">" : "<"), new[] { new DBParameter("@key", component.Key) });
+            if (key == null || key is DBNull)
+                return Result.NoDataFound;
+            SaveStateValue(EditingState, false);
+            component.Clear();
+            component.Key = Convert.ToInt32(key);
+            return component.LoadByKey();
+        }
     }
 
+    /// <summary>A window listing the failures of a bulk update (the errors handed to InitView).</summary>
     public abstract class BulkUpdateResultApplet : VisualApplet
     {
         protected abstract string ErrorGridId { get; }
@@ -544,6 +578,20 @@ namespace Welririx.UI.Web
         protected abstract string Title { get; }
         protected abstract string ViewPage { get; }
         protected abstract int Width { get; }
+
+        public Result InitView(IList<Welririx.Core.Business.BulkUpdateError> errors)
+        {
+            SaveStateValue("Welririx.Errors", errors);
+            return OpenModalWindow(ViewPage, Width, Height, Title);
+        }
+
+        protected override Result InitialLoad()
+        {
+            Grid grid = FindControl<Grid>(ErrorGridId);
+            grid.State.DataSource = GetStateValue<IList<Welririx.Core.Business.BulkUpdateError>>("Welririx.Errors")
+                .Select(e => new { e.Result.Message, e.Result.Severity }).ToList();
+            return base.InitialLoad();
+        }
     }
 
     /// <summary>The display texts of enumerations.</summary>

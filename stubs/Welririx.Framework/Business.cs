@@ -298,7 +298,8 @@ namespace Welririx.Core.Ebd
 
         public void Apply(string propertyName, string value)
         {
-            System.Reflection.PropertyInfo property = condition.GetType().GetProperty(propertyName);
+            System.Reflection.PropertyInfo property = condition.GetType().GetProperty(propertyName,
+                System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
             if (property != null)
                 property.SetValue(condition, Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture), null);
         }

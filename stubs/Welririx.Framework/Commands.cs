@@ -64,10 +64,11 @@ namespace Welririx.UI.Web.Controls
         {
             Message = message;
             Type = type;
-            List<MessageBoxButton> shown = new List<MessageBoxButton>();
-            if (type == MessageBoxType.YESNO) shown.AddRange(new[] { MessageBoxButton.YES, MessageBoxButton.NO });
-            if (type == MessageBoxType.YesNo) shown.AddRange(new[] { MessageBoxButton.Yes, MessageBoxButton.No });
-            shown.AddRange(buttons ?? new MessageBoxButton[0]);
+            // The buttons given; a yes/no box given only its negative answers gets its "yes" too.
+            List<MessageBoxButton> shown = new List<MessageBoxButton>(buttons ?? new MessageBoxButton[0]);
+            bool onlyNegative = shown.All(b => b == MessageBoxButton.NO || b == MessageBoxButton.No || b == MessageBoxButton.Cancel);
+            if (onlyNegative && type == MessageBoxType.YESNO) shown.Insert(0, MessageBoxButton.YES);
+            if (onlyNegative && type == MessageBoxType.YesNo) shown.Insert(0, MessageBoxButton.Yes);
             if (shown.Count == 0) shown.Add(MessageBoxButton.OK);
             Buttons = shown.Distinct().ToArray();
         }

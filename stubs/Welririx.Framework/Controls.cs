@@ -38,6 +38,12 @@ namespace Welririx.UI.Web.Controls
 
         public string Caption { get; set; }
         public bool Enabled { get; set; }
+
+        /// <summary>The component property the control shows ("Component.Property"), and the component's moniker.</summary>
+        public string Bind { get { return bind ?? ""; } set { bind = value; } }
+        public string Moniker { get { return moniker ?? ""; } set { moniker = value; } }
+        private string bind;
+        private string moniker;
         public bool IsVisible { set { Visible = value; } }
         public string ValidationMessage { get; set; }
 
@@ -81,10 +87,12 @@ namespace Welririx.UI.Web.Controls
         }
 
         public string Text { get; set; }
-        public string Bind { get; set; }
-        public string Moniker { get; set; }
         public string FormatType { get; set; }
         public bool Required { get; set; }
+
+        /// <summary>The applet methods its lookup button and its change button call (the source is this box).</summary>
+        public string LookupEvent { get; set; }
+        public string ChangeEvent { get; set; }
 
         public object Value
         {
@@ -110,6 +118,10 @@ namespace Welririx.UI.Web.Controls
             writer.Write("<span class=\"field\">");
             WriteCaption(writer);
             writer.Write("<input type=\"text\" id=\"{0}\" name=\"{0}\" value=\"{1}\"{2}/>", ClientID, Encode(Text), Enabled ? "" : " readonly=\"readonly\"");
+            if (!string.IsNullOrEmpty(LookupEvent))
+                WriteEventButton(writer, "...", LookupEvent, ClientID, "", Enabled);
+            if (!string.IsNullOrEmpty(ChangeEvent))
+                WriteEventButton(writer, "Apply", ChangeEvent, ClientID, "", Enabled);
             WriteValidation(writer);
             writer.Write("</span>");
         }
@@ -118,8 +130,6 @@ namespace Welririx.UI.Web.Controls
     public class CheckBox : WebControlBase, IValueControl, IBinding
     {
         public bool Checked { get; set; }
-        public string Bind { get; set; }
-        public string Moniker { get; set; }
         public string ChangeEvent { get; set; }
 
         public object Value
@@ -189,8 +199,6 @@ namespace Welririx.UI.Web.Controls
 
         public List<DropDownItem> Items { get { return items; } }
         public string SelectedValue { get; set; }
-        public string Bind { get; set; }
-        public string Moniker { get; set; }
         public string ChangeEvent { get; set; }
 
         public string SelectedText
@@ -393,7 +401,8 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
-    public class SearchRange : WebControlBase
+    /// <summary>A from/to pair of edit boxes; its value is the range itself.</summary>
+    public class SearchRange : WebControlBase, IValueControl
     {
         public SearchRange()
         {
@@ -401,6 +410,22 @@ namespace Welririx.UI.Web.Controls
         }
 
         public List<EditBox> Items { get; private set; }
+        public object Value { get { return this; } set { } }
+        public void ReadPosted(NameValueCollection form) { }
+
+        protected override void AddParsedSubObject(object obj)
+        {
+            base.AddParsedSubObject(obj);
+            if (obj is EditBox) Items.Add((EditBox)obj);
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<span class=\"range\">");
+            WriteCaption(writer);
+            RenderChildren(writer);
+            writer.Write("</span>");
+        }
     }
 
     public class GridColumn : WebControlBase
@@ -410,8 +435,10 @@ namespace Welririx.UI.Web.Controls
         public DataType DataType { get; set; }
         public bool HideAlways { get; set; }
         public Grid ParentGrid { get { return Parent as Grid; } }
-        public string Bind { get; set; }
         public string Field { get { return DataField ?? ID; } }
+
+        /// <summary>The applet method a cell's button calls with the row's key.</summary>
+        public string ZoomEvent { get; set; }
     }
 
     /// <summary>A table of rows from its state's data source; a row is chosen with its check box.</summary>
@@ -424,42 +451,102 @@ namespace Welririx.UI.Web.Controls
         public string EmptyMessage { get; set; }
         public object Value { get { return State; } set { } }
 
-        /// <summary>The collection a search loads into the grid.</summary>
-        public string Moniker { get; set; }
-
         /// <summary>The applet method a row's delete button calls (the key goes to DeletedKeys).</summary>
         public string DeleteEvent { get; set; }
-        public void AddData(DataTable data) { State.AddData(data); }
+
+        /// <summary>Editable grid: the methods that take the new row (AddedRows) and the changed rows (UpdatedRows).</summary>
+        public string AddEvent { get; set; }
+        public string EditEvent { get; set; }
+
+        public void AddData(DataTable data) { State.AddData(new DataView(data)); }
 
         public void ReadPosted(NameValueCollection form)
         {
             State.Select(form.GetValues(ClientID));
+            if (string.IsNullOrEmpty(AddEvent)) return;
+            List<GridColumn> columns = Columns;
+            GridState.GridRow added = new GridState.GridRow();
+            bool any = false;
+            foreach (GridColumn column in columns)
+            {
+                string value = column == columns[0] ? "N" + Guid.NewGuid().ToString("N").Substring(0, 8) : form[ClientID + "$new$" + column.ID];
+                any |= column != columns[0] && !string.IsNullOrEmpty(value);
+                added.Cells.Add(column.ID, value);
+            }
+            State.AddedRows = any ? new[] { added } : new GridState.GridRow[0];
+            List<GridState.GridRow> rows = State.Rows;
+            List<GridState.GridRow> updated = new List<GridState.GridRow>();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                GridState.GridRow row = new GridState.GridRow();
+                foreach (GridColumn column in columns)
+                    row.Cells.Add(column.ID, column == columns[0] ? Convert.ToString(rows[i].Key, CultureInfo.InvariantCulture) : form[ClientID + "$r" + i + "$" + column.ID]);
+                updated.Add(row);
+            }
+            State.UpdatedRows = updated;
+        }
+
+        private static string Display(object value)
+        {
+            if (value is DateTime)
+                return ((DateTime)value).ToString(((DateTime)value).TimeOfDay == TimeSpan.Zero ? "yyyy-MM-dd" : "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         protected override void Render(HtmlTextWriter writer)
         {
             List<GridColumn> shown = Columns.Where(c => !c.HideAlways).ToList();
+            bool editable = !string.IsNullOrEmpty(AddEvent);
+            bool sortable = State.DataSource is Welririx.Core.Data.Paging.DataViewPager;
             writer.Write("<table class=\"grid\" id=\"{0}\"><tr><th></th>", ClientID);
             foreach (GridColumn column in shown)
-                writer.Write("<th>{0}</th>", Encode(column.Text ?? column.ID));
+            {
+                writer.Write("<th>");
+                if (sortable)
+                    WriteEventButton(writer, column.Text ?? column.ID, "__sort", ClientID, column.Field, true);
+                else
+                    writer.Write(Encode(column.Text ?? column.ID));
+                writer.Write("</th>");
+            }
             writer.Write("</tr>");
             List<GridState.GridRow> rows = State.Rows;
             for (int i = 0; i < rows.Count; i++)
             {
-                writer.Write("<tr data-key=\"{0}\"><td><input type=\"checkbox\" name=\"{1}\" value=\"{2}\"{3}/></td>", Encode(rows[i].Key), ClientID, i,
+                string key = Convert.ToString(rows[i].Key, CultureInfo.InvariantCulture);
+                writer.Write("<tr data-key=\"{0}\"><td><input type=\"checkbox\" name=\"{1}\" value=\"{2}\"{3}/></td>", Encode(key), ClientID, i,
                     State.IsSelected(i) ? " checked=\"checked\"" : "");
                 foreach (GridColumn column in shown)
-                    writer.Write("<td>{0}</td>", Encode(rows[i].Cells[column.ID].Value));
+                {
+                    string value = Display(rows[i].Cells[column.ID].Value);
+                    writer.Write("<td>");
+                    if (editable && column != Columns[0])
+                        writer.Write("<input type=\"text\" name=\"{0}$r{1}${2}\" value=\"{3}\"/>", ClientID, i, column.ID, Encode(value));
+                    else if (!string.IsNullOrEmpty(column.ZoomEvent) && value.Length > 0)
+                        WriteEventButton(writer, value, column.ZoomEvent, ClientID, key, true);
+                    else
+                        writer.Write(Encode(value));
+                    writer.Write("</td>");
+                }
                 if (!string.IsNullOrEmpty(DeleteEvent))
                 {
                     writer.Write("<td>");
-                    WriteEventButton(writer, "Delete", DeleteEvent, ClientID, Convert.ToString(rows[i].Key, CultureInfo.InvariantCulture), true);
+                    WriteEventButton(writer, "Delete", DeleteEvent, ClientID, key, true);
                     writer.Write("</td>");
                 }
                 writer.Write("</tr>");
             }
             if (rows.Count == 0 && !string.IsNullOrEmpty(EmptyMessage))
                 writer.Write("<tr><td colspan=\"{0}\" class=\"empty\">{1}</td></tr>", shown.Count + 1, Encode(EmptyMessage));
+            if (editable)
+            {
+                writer.Write("<tr class=\"new\"><td></td>");
+                foreach (GridColumn column in shown)
+                    writer.Write(column == Columns[0] ? "<td></td>" : "<td><input type=\"text\" name=\"{0}$new${1}\" value=\"\"/></td>", ClientID, column.ID);
+                writer.Write("<td>");
+                WriteEventButton(writer, "Add", AddEvent, ClientID, "", true);
+                WriteEventButton(writer, "Save changes", EditEvent, ClientID, "", true);
+                writer.Write("</td></tr>");
+            }
             writer.Write("</table>");
         }
     }
@@ -567,8 +654,8 @@ namespace Welririx.UI.Web.Controls
             }
         }
 
-        public ICollection UpdatedRows { get { throw new NotImplementedException(); } }
-        public IEnumerable AddedRows { get { throw new NotImplementedException(); } }
+        public ICollection UpdatedRows { get; internal set; }
+        public IEnumerable AddedRows { get; internal set; }
         public IList DeletedKeys { get; private set; }
         public GridColumnList Columns { get { return new GridColumnList(grid); } }
         public Welririx.Core.Result Refresh(bool x) { return Welririx.Core.Result.Success; }
@@ -593,8 +680,6 @@ namespace Welririx.UI.Web.Controls
     /// <summary>Places a child applet (by moniker) with the view that holds this control, as the view is shown.</summary>
     public class AppletHost : WebControlBase
     {
-        public string Moniker { get; set; }
-
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);

@@ -241,7 +241,7 @@ namespace Welririx.Core.Data
             SqliteCommand command = new SqliteCommand(sql, c, t);
             if (parameters != null)
                 foreach (DBParameter p in parameters)
-                    command.Parameters.AddWithValue(p.Name, ToDb(p.Value));
+                    command.Parameters.AddWithValue(p.Name.StartsWith("@") ? p.Name : "@" + p.Name, ToDb(p.Value));
             return command;
         }
 

@@ -104,7 +104,7 @@ namespace Welririx.UI.Web.Controls
                     string argument = parts.Length > 2 ? parts[2] : null;
                     Applet.VContext.SourceID = parts.Length > 1 ? parts[1] : null;
                     Control source = VisualApplet.Find(this, c => c.ClientID == Applet.VContext.SourceID);
-                    if (source is Grid && argument != "")
+                    if (source is Grid && argument != "" && parts[0] != "__sort")
                         ((Grid)source).State.DeletedKeys.Add(argument);
                     if (source is Tree)
                     {
@@ -114,7 +114,12 @@ namespace Welririx.UI.Web.Controls
                     }
                     VisualApplet target = Target(source) ?? Applet;
                     target.RunRetrieveState();
-                    if (parts[0] == "__msgbox")
+                    if (parts[0] == "__sort")
+                    {
+                        Welririx.Core.Data.Paging.DataViewPager pager = ((Grid)source).State.DataSource as Welririx.Core.Data.Paging.DataViewPager;
+                        if (pager != null) pager.Sort(argument);
+                    }
+                    else if (parts[0] == "__msgbox")
                     {
                         EventDelegate callback = Applet.MessageBoxCallback;
                         Applet.MessageBoxCallback = null;
@@ -145,6 +150,8 @@ namespace Welririx.UI.Web.Controls
                 Console.Error.WriteLine(ex);
                 result = new Result(-1, ResultSeverity.Error, ex);
             }
+            if (result != null && result.Exception != null)
+                Console.Error.WriteLine(result.Exception);
             if (result != null && (result.HasFailed || result.Severity == ResultSeverity.Info || result.Severity == ResultSeverity.Warning))
                 AddCommand(new CmdShowMessageBox(result.Message, result.HasFailed ? CmdShowMessageBox.MessageBoxType.Error : CmdShowMessageBox.MessageBoxType.Information, null));
             VisualApplet show = Context.Items["Welririx.Show"] as VisualApplet;
@@ -208,7 +215,8 @@ namespace Welririx.UI.Web.Controls
             {
                 object component;
                 PropertyInfo property = Bound(control, out component);
-                if (property != null)
+                Welririx.Core.Business.BusinessComponent business = component as Welririx.Core.Business.BusinessComponent;
+                if (property != null && (business == null || business.State != "new"))
                     control.Value = property.GetValue(component, null);
             }
         }
@@ -228,6 +236,8 @@ namespace Welririx.UI.Web.Controls
                         messages.AppendFormat("<button type=\"submit\" name=\"__event\" value=\"__msgbox||{0}\">{0}</button>", button);
                     messages.Append("</div>");
                 }
+                if (command is CmdUpdateRecordSuccess)
+                    messages.Append("<div class=\"pagemessage\">The record was updated.</div>");
                 CmdSetPageLevelMsg message = command as CmdSetPageLevelMsg;
                 if (message != null)
                     messages.AppendFormat("<div class=\"pagemessage\"><b>{0}</b> {1}</div>", HttpUtility.HtmlEncode(message.Header), HttpUtility.HtmlEncode(message.Message));
@@ -240,7 +250,8 @@ namespace Welririx.UI.Web.Controls
                 Applet.SaveStateValue("Welririx.NavBar." + bar.ClientID, bar.Describe());
             foreach (Tree tree in VisualApplet.All<Tree>(this))
                 tree.Model = TreeModel(tree);
-            HeaderTitle = HeaderTitle ?? Applet.WindowTitle;
+            HeaderTitle = HeaderTitle ?? Applet.GetStateValue<string>("Welririx.Title") ?? Applet.WindowTitle;
+            Applet.SaveStateValue("Welririx.Title", HeaderTitle);
             if (Form != null)
             {
                 Form.Action = Applet.ViewUrl + "?aid=" + Applet.Id;
@@ -250,11 +261,16 @@ namespace Welririx.UI.Web.Controls
         }
     }
 
+    /// <summary>The page of an info viewer: its fields are read-only until Edit.</summary>
     public class InfoViewerPage : Page
     {
         public static void InitControlForInfoViewer(Control control)
         {
-            throw new NotImplementedException();
+            Page page = control.Page as Page;
+            InfoViewerApplet viewer = page == null ? null : page.Applet as InfoViewerApplet;
+            WebControlBase field = control as WebControlBase;
+            if (field != null && viewer != null && !viewer.Editing)
+                field.Enabled = false;
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Welririx.Search
         /// </summary>
         protected virtual Result PerformSearch(DBOperativeCollection wheres, bool substitute)
         {
-            Grid grid = All<Grid>(Page).First(g => g.Moniker != null);
+            Grid grid = All<Grid>(Page).First(g => g.Moniker.Length > 0);
             string family = grid.Moniker.Substring("Welririx.".Length, grid.Moniker.LastIndexOf('.') - "Welririx.".Length);
             DBOperativeCollection operatives = new DBOperativeCollection();
             if (wheres != null)
