@@ -13,26 +13,18 @@ namespace Welririx.Tests
             this.web = web;
         }
 
-        private static string[] Listed(string html)
-        {
-            MatchCollection rows = Regex.Matches(html, "<tr data-key=\"([^\"]*)\"");
-            string[] names = new string[rows.Count];
-            for (int i = 0; i < rows.Count; i++) names[i] = rows[i].Groups[1].Value;
-            return names;
-        }
-
         [Fact]
         public void TheWindowListsTheLicensedTaskTypesByNameAndFiltersByPattern()
         {
             Browser browser = web.NewBrowser();
             browser.Open("/?applet=Welririx.Core.BatchProcessing.AvailableTasksApplet&arg=");
-            Assert.Equal(new[] { "Cleanup", "Cleanup Archive" }, Listed(browser.Html));
+            Assert.Equal(new[] { "Cleanup", "Cleanup Archive" }, browser.GridKeys());
 
             browser.Post("OnSearch|btnSearch|", "ebName", "%arch%");
-            Assert.Equal(new[] { "Cleanup Archive" }, Listed(browser.Html));
+            Assert.Equal(new[] { "Cleanup Archive" }, browser.GridKeys());
 
             browser.Post("OnSearch|btnSearch|", "ebName", "Licensed%");
-            Assert.Empty(Listed(browser.Html));
+            Assert.Empty(browser.GridKeys());
         }
 
         [Fact]
@@ -40,7 +32,7 @@ namespace Welririx.Tests
         {
             Browser browser = web.NewBrowser();
             browser.Open("/?applet=Welririx.Core.BatchProcessing.AvailableTasksApplet&arg=&arg=Billing");
-            Assert.Equal(new[] { "Cleanup" }, Listed(browser.Html));
+            Assert.Equal(new[] { "Cleanup" }, browser.GridKeys());
         }
     }
 }

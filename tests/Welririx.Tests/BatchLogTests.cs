@@ -39,14 +39,9 @@ namespace Welririx.Tests
             return log;
         }
 
-        private static string[] Rows(string html)
-        {
-            return Regex.Matches(html, "<tr data-key=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-        }
-
         private static int Index(Browser browser, TaskLog log)
         {
-            return Array.IndexOf(Rows(browser.Html), log.TaskLogKey.ToString());
+            return Array.IndexOf(browser.GridKeys(), log.TaskLogKey.ToString());
         }
 
         private static bool Exists(TaskLog log)
@@ -63,7 +58,7 @@ namespace Welririx.Tests
             TaskLog third = Log(schedule, BatchTaskLastInvocationStatus.Completed);
             Browser browser = web.NewBrowser();
             browser.Open("/?applet=Welririx.Core.BatchProcessing.BatchLogApplet");
-            Assert.Contains(first.TaskLogKey.ToString(), Rows(browser.Html));
+            Assert.Contains(first.TaskLogKey.ToString(), browser.GridKeys());
 
             browser.Post("OnDeleteSelectedLogs|actionButton|", View + "Grid1", Index(browser, first).ToString());
             browser.Answer("No");
@@ -71,7 +66,7 @@ namespace Welririx.Tests
             browser.Post("OnDeleteSelectedLogs|actionButton|");
             browser.Answer("Yes");
             Assert.False(Exists(first));
-            Assert.DoesNotContain(first.TaskLogKey.ToString(), Rows(browser.Html));
+            Assert.DoesNotContain(first.TaskLogKey.ToString(), browser.GridKeys());
 
             browser.Post("OnDelete|" + View + "Grid1|" + second.TaskLogKey);
             Assert.False(Exists(second));
@@ -80,7 +75,7 @@ namespace Welririx.Tests
             browser.Post("OnDeleteAllLogs|" + View + "btnDeleteAll|");
             browser.Answer("Yes");
             Assert.False(Exists(third));
-            Assert.Empty(Rows(browser.Html));
+            Assert.Empty(browser.GridKeys());
         }
 
         [Fact]
@@ -94,18 +89,18 @@ namespace Welririx.Tests
             Browser browser = web.NewBrowser();
             browser.Open("/?applet=Welririx.Core.BatchProcessing.BatchLogApplet");
 
-            string[] shown = Rows(browser.Html);
+            string[] shown = browser.GridKeys();
             Assert.Contains(failed.TaskLogKey.ToString(), shown);
             Assert.DoesNotContain(expired.TaskLogKey.ToString(), shown);
             Assert.DoesNotContain(disabled.TaskLogKey.ToString(), shown);
 
             browser.Post("OnSearch|btnSearch|", View + "SearchCombo_ddStatus", "Failed");
-            shown = Rows(browser.Html);
+            shown = browser.GridKeys();
             Assert.Contains(failed.TaskLogKey.ToString(), shown);
             Assert.DoesNotContain(completed.TaskLogKey.ToString(), shown);
 
             browser.Post("OnSearch|btnSearch|", View + "cbShowExpiredLogs", "Y", View + "showDisabled", "Y");
-            shown = Rows(browser.Html);
+            shown = browser.GridKeys();
             Assert.Contains(expired.TaskLogKey.ToString(), shown);
             Assert.Contains(disabled.TaskLogKey.ToString(), shown);
             Assert.DoesNotContain(completed.TaskLogKey.ToString(), shown);

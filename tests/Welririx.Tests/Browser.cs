@@ -76,6 +76,12 @@ namespace Welririx.Tests
             return FormValues().Where(v => v.Key.EndsWith(nameEnding)).Select(v => v.Value).FirstOrDefault();
         }
 
+        /// <summary>The keys of the grid rows shown, in order.</summary>
+        public string[] GridKeys()
+        {
+            return Regex.Matches(Html, "<tr data-key=\"([^\"]*)\"").Cast<Match>().Select(m => HttpUtility.HtmlDecode(m.Groups[1].Value)).ToArray();
+        }
+
         /// <summary>The ids of the tree's nodes, in the order shown.</summary>
         public List<string> Nodes()
         {

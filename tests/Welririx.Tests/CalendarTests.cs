@@ -35,9 +35,9 @@ namespace Welririx.Tests
             return loaded.LoadByKey().IsNoDataFound ? null : loaded;
         }
 
-        private static string[] Rows(string html)
+        private static string Shown(Browser browser)
         {
-            return Regex.Matches(html, "<tr data-key=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            return string.Join(",", browser.GridKeys());
         }
 
         private static string Keys(params Job[] jobs)
@@ -69,7 +69,7 @@ namespace Welririx.Tests
             Job open = AddJob(prefix + "-open", new DateTime(2030, 1, 5), 10);
             Job ran = AddJob(prefix + "-ran", new DateTime(2030, 1, 6), 10, BatchTaskLastInvocationStatus.Completed, "7");
             Browser browser = Search(Params + "JobName", prefix + "%");
-            Assert.Equal(Keys(open, ran), string.Join(",", Rows(browser.Html)));
+            Assert.Equal(Keys(open, ran), Shown(browser));
             Assert.Contains("<td>Completed</td>", browser.Html);
 
             browser.Post("OnDeleteJobs|btnAction|", Grid, "1");
@@ -88,7 +88,7 @@ namespace Welririx.Tests
             browser.Post("OnDeleteJobs|btnAction|", Grid, "0");
             browser.Answer("Delete");
             Assert.Null(Load(open));
-            Assert.Equal(Keys(ran), string.Join(",", Rows(browser.Html)));
+            Assert.Equal(Keys(ran), Shown(browser));
         }
 
         [Fact]
@@ -98,9 +98,9 @@ namespace Welririx.Tests
             Job first = AddJob(prefix + "-a", new DateTime(2030, 2, 1), 30);
             Job second = AddJob(prefix + "-b", new DateTime(2030, 2, 8), 9, BatchTaskLastInvocationStatus.Failed);
             Browser browser = Search(Params + "JobName", prefix + "%");
-            Assert.Equal(Keys(first, second), string.Join(",", Rows(browser.Html)));
+            Assert.Equal(Keys(first, second), Shown(browser));
 
-            Func<string[], string> search = values => string.Join(",", Rows(browser.Post("DefaultSearchRule|btnSearch|", values)));
+            Func<string[], string> search = values => { browser.Post("DefaultSearchRule|btnSearch|", values); return Shown(browser); };
             Assert.Equal(Keys(first), search(new[] { Params + "JobName", prefix + "-a" }));
             Assert.Equal(Keys(second), search(new[] { Params + "JobName", prefix + "-?", Params + "Status", "Failed" }));
             Assert.Equal(Keys(first, second), search(new[] { Params + "Status", "", Params + "Moniker", "Cleanup" }));
@@ -111,9 +111,9 @@ namespace Welririx.Tests
             Assert.Equal(Keys(first, second), search(new[] { Params + "DaysToKeep", "" }));
 
             browser.Post("__sort|" + Grid + "|DaysToKeep");
-            Assert.Equal(Keys(first, second), string.Join(",", Rows(browser.Html)));
+            Assert.Equal(Keys(first, second), Shown(browser));
             browser.Post("__sort|" + Grid + "|DaysToKeep");
-            Assert.Equal(Keys(second, first), string.Join(",", Rows(browser.Html)));
+            Assert.Equal(Keys(second, first), Shown(browser));
         }
 
         [Fact]
@@ -129,7 +129,7 @@ namespace Welririx.Tests
             browser.Post("OnAddScheduledDate|" + Dates + "|", Dates + "$new$SCHEDULED", "2030-03-01", Dates + "$new$DaysToKeep", "7");
             browser.Post("OnAddScheduledDate|" + Dates + "|", Dates + "$new$SCHEDULED", "2030-03-08", Dates + "$new$DaysToKeep", "8");
             browser.Post("OnAddScheduledDate|" + Dates + "|", Dates + "$new$SCHEDULED", "2030-03-15", Dates + "$new$DaysToKeep", "9");
-            browser.Post("OnDeleteScheduledDate|" + Dates + "|" + Rows(browser.Html)[2]);
+            browser.Post("OnDeleteScheduledDate|" + Dates + "|" + browser.GridKeys()[2]);
             browser.Post("OnEditScheduledDate|" + Dates + "|", Dates + "$r1$DaysToKeep", "11");
 
             browser.Post("DefaultSaveRule|btnSave|", "ebJobName", name, "ebDescription", "weekly", "ebOrder", "3");

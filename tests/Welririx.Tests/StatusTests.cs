@@ -15,11 +15,6 @@ namespace Welririx.Tests
             this.web = web;
         }
 
-        private static string Rows(string html)
-        {
-            return string.Join(";", Regex.Matches(html, "<tr data-key=\"([^\"]*)\">").Cast<Match>().Select(m => m.Groups[1].Value));
-        }
-
         private Browser Queue(Server server, params Task[] tasks)
         {
             Browser browser = web.NewBrowser();
@@ -42,14 +37,14 @@ namespace Welririx.Tests
             Browser browser = Queue(server, first, second);
 
             browser.Node("OnShowServerStatus", TestData.Node(server));
-            Assert.Equal(first.TaskKey + ";" + second.TaskKey, Rows(browser.Html));
+            Assert.Equal(first.TaskKey + ";" + second.TaskKey, string.Join(";", browser.GridKeys()));
             Assert.Contains("<th>Position</th>", browser.Html);
 
             browser = Queue(server);
             browser.Node("OnShowScheduleStatus", TestData.Node(server, second));
-            Assert.Equal(second.TaskKey.ToString(), Rows(browser.Html));
+            Assert.Equal(second.TaskKey.ToString(), string.Join(";", browser.GridKeys()));
             browser.Post("OnRefresh|btnRefresh|");
-            Assert.Equal(second.TaskKey.ToString(), Rows(browser.Html));
+            Assert.Equal(second.TaskKey.ToString(), string.Join(";", browser.GridKeys()));
         }
 
         [Fact]
@@ -66,7 +61,7 @@ namespace Welririx.Tests
 
             browser = Queue(server);
             browser.Node("OnShowScheduleStatus", TestData.Node(server, ran));
-            Assert.Equal(ran.TaskKey.ToString(), Rows(browser.Html));
+            Assert.Equal(ran.TaskKey.ToString(), string.Join(";", browser.GridKeys()));
             Assert.Contains("<th>Last run</th>", browser.Html);
             Assert.DoesNotContain("<th>Position</th>", browser.Html);
         }
@@ -82,7 +77,7 @@ namespace Welririx.Tests
 
             browser.Post("OnCheckBatchManagerStatus|button3|");
 
-            Assert.Equal(task.TaskKey.ToString(), Rows(browser.Html));
+            Assert.Equal(task.TaskKey.ToString(), string.Join(";", browser.GridKeys()));
         }
     }
 }
