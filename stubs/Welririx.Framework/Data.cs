@@ -17,7 +17,7 @@ namespace Welririx.Core.Data
 
     public enum OrderByDirection { Ascending, Descending }
 
-    public enum DataType { STRING_TYPE, Integer, Timestamp }
+    public enum DataType { STRING_TYPE, Timestamp }
 
     public class DBOperativeCollection : List<IDOperativeByCommonID>
     {

@@ -7,7 +7,7 @@ using Welririx.Resources;
 namespace Welririx.Core.BatchProcessing
 {
     /// <summary>How a task's last run ended (a task log entry, a calendar job).</summary>
-    public enum BatchTaskLastInvocationStatus { NotRun, Completed, Failed, Halted }
+    public enum BatchTaskLastInvocationStatus { NotRun, Completed, Failed }
 
     /// <summary>What the batch manager does with a scheduled task.</summary>
     public enum BatchTaskStatus { Idle, Queued, Running }
