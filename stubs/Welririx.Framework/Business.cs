@@ -28,7 +28,7 @@ namespace Welririx.Core.Business
         public bool AutoLoad { get; set; }
         public string State { get; private set; }
 
-        protected CDBProvider Provider { get { return (User ?? AccessUser.Current).GetProvider(); } }
+        protected internal CDBProvider Provider { get { return (User ?? AccessUser.Current).GetProvider(); } }
         public TableInfo Table { get { return Provider.Table(tableName); } }
 
         public int Key
@@ -209,12 +209,12 @@ namespace Welririx.Core.Business
         public Result Load(DBOperativeCollection where, DBOperativeCollection orderBy)
         {
             T prototype = New();
-            SqlBuilder builder = new SqlBuilder(CDBProviderOf(prototype));
+            SqlBuilder builder = new SqlBuilder(prototype.Provider);
             string sql = "SELECT t0.* FROM " + prototype.Table.FullName + " t0" + WhereClause(builder, prototype.Table, where);
             string order = builder.OrderBy(prototype.Table, "t0", orderBy);
             sql += " ORDER BY " + (order.Length > 0 ? order : "t0." + prototype.Table.Key);
             Items.Clear();
-            foreach (DataRow data in CDBProviderOf(prototype).Query(sql, builder.Parameters).Rows)
+            foreach (DataRow data in prototype.Provider.Query(sql, builder.Parameters).Rows)
             {
                 T item = New();
                 item.LoadFrom(data);
@@ -226,9 +226,9 @@ namespace Welririx.Core.Business
         public Result GetDatabaseCount(ref int count)
         {
             T prototype = New();
-            SqlBuilder builder = new SqlBuilder(CDBProviderOf(prototype));
+            SqlBuilder builder = new SqlBuilder(prototype.Provider);
             string sql = "SELECT COUNT(*) FROM " + prototype.Table.FullName + " t0" + WhereClause(builder, prototype.Table, null);
-            count = Convert.ToInt32(CDBProviderOf(prototype).Scalar(sql, builder.Parameters));
+            count = Convert.ToInt32(prototype.Provider.Scalar(sql, builder.Parameters));
             return Result.Success;
         }
 
@@ -239,11 +239,6 @@ namespace Welririx.Core.Business
             if (operatives.Length > 0)
                 conditions.Add(operatives);
             return conditions.Count == 0 ? "" : " WHERE " + string.Join(" AND ", conditions.ToArray());
-        }
-
-        private static CDBProvider CDBProviderOf(T component)
-        {
-            return (component.User ?? AccessUser.Current).GetProvider();
         }
 
         public Result Clear()
