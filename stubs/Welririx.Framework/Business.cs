@@ -63,7 +63,7 @@ namespace Welririx.Core.Business
             row[column] = CDBProvider.ToDb(value);
         }
 
-        /// <summary>The component the foreign key column points at; loaded on first use.</summary>
+        /// <summary>The component the foreign key column points at; loaded on first use after it has a key.</summary>
         protected T Reference<T>(string column) where T : BusinessComponent, new()
         {
             BusinessComponent reference;
@@ -71,10 +71,10 @@ namespace Welririx.Core.Business
             {
                 reference = new T { User = User };
                 reference.Key = GetInt(column);
-                if (reference.Key > NullDefault.IntDefault)
-                    reference.LoadByKey();
                 references[column] = reference;
             }
+            if (reference.State == "new" && reference.Key > NullDefault.IntDefault)
+                reference.LoadByKey();
             return (T)reference;
         }
 
@@ -128,7 +128,9 @@ namespace Welririx.Core.Business
             Provider.BeginTransaction();
             try
             {
-                Key = Convert.ToInt32(Provider.Scalar("SELECT MAX(2, IFNULL(MAX(" + table.Key + "), 0) + 1) FROM " + table.FullName, null));
+                // The highest key the table ever had (AUTOINCREMENT keeps it), so a deleted row's key is not given again.
+                Key = Convert.ToInt32(Provider.Scalar("SELECT MAX(2, IFNULL(MAX(seq), 0) + 1) FROM " + table.Schema + ".sqlite_sequence WHERE name = @name",
+                    new[] { new DBParameter("@name", table.Name) }));
                 parameters.Add(new DBParameter("@" + table.Key, Key));
                 columns.Add(table.Key);
                 Provider.Execute("INSERT INTO " + table.FullName + " (" + string.Join(", ", columns.ToArray()) + ") VALUES ("

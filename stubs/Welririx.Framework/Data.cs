@@ -143,7 +143,7 @@ namespace Welririx.Core.Data
                             Run(s, null, File.ReadAllText(script), null);
                         }
                         Run(c, null, "ATTACH DATABASE '" + file.Replace("'", "''") + "' AS " + schema, null);
-                        foreach (DataRow t in Query(c, null, "SELECT name FROM " + schema + ".sqlite_master WHERE type = 'table'", null).Rows)
+                        foreach (DataRow t in Query(c, null, "SELECT name FROM " + schema + ".sqlite_master WHERE type = 'table' AND name <> 'sqlite_sequence'", null).Rows)
                             tables[(string)t[0]] = ReadTable(c, schema, (string)t[0]);
                     }
                     connection = c;
@@ -272,7 +272,7 @@ namespace Welririx.Core.Data
         /// <summary>Values as stored: booleans 'Y'/'N', dates as sortable text, enums as numbers.</summary>
         public static object ToDb(object value)
         {
-            if (value == null) return DBNull.Value;
+            if (value == null || value.Equals(DateTime.MinValue)) return DBNull.Value;
             if (value is bool) return (bool)value ? "Y" : "N";
             if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             if (value is Enum) return Convert.ToInt32(value);

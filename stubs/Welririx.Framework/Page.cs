@@ -200,8 +200,10 @@ namespace Welririx.UI.Web.Controls
                 if (control.Value is string && type != typeof(string))
                 {
                     string text = ((string)control.Value).Trim();
-                    if (text.Length == 0) continue;
-                    property.SetValue(component, type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture), null);
+                    if (text.Length == 0)
+                        property.SetValue(component, type.IsValueType ? Activator.CreateInstance(type) : null, null);
+                    else
+                        property.SetValue(component, type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture), null);
                 }
                 else
                     property.SetValue(component, Convert.ChangeType(control.Value, type, System.Globalization.CultureInfo.InvariantCulture), null);

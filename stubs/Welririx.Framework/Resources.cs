@@ -38,7 +38,8 @@ namespace Welririx.Resources
 
     /// <summary>
     /// Serves the time-schedule fields of the view it sits in (bound to "TimeSchedule.*"): the time schedule of
-    /// its parent's "Schedule" component; OnValidate saves it.
+    /// its parent's "Schedule" component; OnValidate updates the saved time schedule it was shown with, or else
+    /// adds a new one.
     /// </summary>
     public class TimeSchedulingApplet : ContainedVisualApplet
     {
@@ -52,6 +53,7 @@ namespace Welririx.Resources
             object owner = Parent == null ? null : Parent.CompList.GetByID("Schedule");
             object schedule = owner == null ? null : Welririx.Core.MethodSet.GetObjectProperty(owner, "TimeSchedule");
             CompList.Add(schedule as TimeSchedule ?? new TimeSchedule { User = CurrentUser }, "TimeSchedule");
+            SaveStateValue("ShownKey", Schedule.TimeScheduleKey);
             return base.SetDefaultValues();
         }
 
@@ -62,7 +64,8 @@ namespace Welririx.Resources
                 return new Result(-1, ResultSeverity.Error, "The time schedule needs a starting date.");
             schedule.ScheduleType = TimeScheduleType.Recurring;
             schedule.NextScheduleDate = schedule.StartingDate;
-            Result result = schedule.TimeScheduleKey > NullDefault.IntDefault ? schedule.Update() : schedule.Add();
+            Result result = schedule.TimeScheduleKey > NullDefault.IntDefault && schedule.TimeScheduleKey == (int)GetStateValue("ShownKey")
+                ? schedule.Update() : schedule.Add();
             return result.IsSuccess ? new Result(0, ResultSeverity.Information, "The time schedule was saved.") : result;
         }
     }

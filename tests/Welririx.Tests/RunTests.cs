@@ -100,32 +100,32 @@ namespace Welririx.Tests
         }
 
         [Fact]
-        public void DeleteAllExpiredTasksClearsTheLogsOfTheSchedulesItSelectsAndDisablesThemOnYesOnly()
+        public void DeleteAllExpiredTasksClearsTheLogsOfTheExpiredSchedulesAndDisablesThemOnYesOnly()
         {
             Server server = TestData.AddServer("expired");
-            Task selected = TestData.AddTask(server, "selected", BatchScheduleStatus.Scheduled);
+            Task expired = TestData.AddTask(server, "expired", BatchScheduleStatus.Scheduled);
             Task other = TestData.AddTask(server, "other", BatchScheduleStatus.Scheduled);
-            Schedule selectedSchedule = ScheduleOf(selected);
-            ((TimeSchedule)selectedSchedule.TimeSchedule).ExpireDate = DateTime.Today.AddDays(30);
-            selectedSchedule.TimeSchedule.Add();
-            selectedSchedule.Update();
+            Schedule expiredSchedule = ScheduleOf(expired);
+            ((TimeSchedule)expiredSchedule.TimeSchedule).ExpireDate = DateTime.Today.AddDays(-30);
+            expiredSchedule.TimeSchedule.Add();
+            expiredSchedule.Update();
             Schedule otherSchedule = ScheduleOf(other);
-            ((TimeSchedule)otherSchedule.TimeSchedule).ExpireDate = DateTime.Today.AddDays(-30);
+            ((TimeSchedule)otherSchedule.TimeSchedule).ExpireDate = DateTime.Today.AddDays(30);
             otherSchedule.TimeSchedule.Add();
             otherSchedule.Update();
-            selectedSchedule.AddLogEntry("to go");
+            expiredSchedule.AddLogEntry("to go");
             otherSchedule.AddLogEntry("to stay");
             Browser browser = web.NewBrowser();
             browser.Open("/");
 
             browser.Post("OnDeleteAllExpiredTasks|button3|");
             browser.Answer("NO");
-            Assert.Single(LogsOf(selectedSchedule));
+            Assert.Single(LogsOf(expiredSchedule));
 
             browser.Post("OnDeleteAllExpiredTasks|button3|");
             browser.Answer("YES");
-            Assert.Empty(LogsOf(selectedSchedule));
-            Assert.Equal(BatchScheduleStatus.Disabled, ScheduleOf(selected).ScheduleStatus);
+            Assert.Empty(LogsOf(expiredSchedule));
+            Assert.Equal(BatchScheduleStatus.Disabled, ScheduleOf(expired).ScheduleStatus);
             Assert.Single(LogsOf(otherSchedule));
             Assert.Equal(BatchScheduleStatus.Scheduled, ScheduleOf(other).ScheduleStatus);
         }

@@ -57,6 +57,10 @@ namespace Welririx.Tests
             browser.Answer("YES");
             Assert.DoesNotContain("Root,Servers," + key, browser.Nodes());
             Assert.True(new Server { ServerKey = key }.LoadByKey().IsNoDataFound);
+
+            browser.Node("OnAddNewServer", "Root,Servers");
+            browser.Post("OnSaveInfo|btn_Save|", Name, "next-server", Port, "7002", "UserControlContainer_uc_ebPath", "/next");
+            Assert.True(KeyOf("next-server") > key);
         }
 
         [Fact]

@@ -67,14 +67,22 @@ namespace Welririx.Tests
         }
 
         [Fact]
-        public void TheOverallStatusIsTheDefaultServers()
+        public void TheOverallStatusIsTheDefaultServersOrOnlySaysThereIsNone()
         {
             Server server = TestData.AddServer("default");
             server.IsDefault = true;
             server.Update();
+            server.IsDefault = false;
+            server.Update();
             Task task = TestData.AddTask(server, "on default", BatchScheduleStatus.Scheduled);
             Browser browser = Queue(server, task);
+            browser.Post("OnCheckBatchManagerStatus|button3|");
+            Assert.Contains("No default server is set.", browser.Html);
+            Assert.DoesNotContain("Object reference", browser.Html);
 
+            server.IsDefault = true;
+            server.Update();
+            browser = Queue(server);
             browser.Post("OnCheckBatchManagerStatus|button3|");
 
             Assert.Equal(task.TaskKey.ToString(), string.Join(";", browser.GridKeys()));

@@ -37,7 +37,9 @@ namespace Welririx.Tests
 
             browser.Post("OnSaveInfo|btn_Save|", Form + "ebTaskName", "weekly cleanup",
                 Form + "uccTimeSchedule_uc_ebStartingDate", "2026-12-11 02:00", Form + "uccTimeSchedule_uc_ebIntervalDays", "7",
-                Form + "TaskScheduleControl_uc_ebDaysToKeep", "14");
+                Form + "TaskScheduleControl_uc_ebDaysToKeep", "0");
+            Assert.Contains("Keep at least one day of entries.", browser.Html);
+            browser.Post("OnSaveInfo|btn_Save|", Form + "TaskScheduleControl_uc_ebDaysToKeep", "14");
 
             Task task = TaskNamed("weekly cleanup");
             Assert.Equal("Welririx.Examples.CleanupTask", task.Moniker);
@@ -49,16 +51,30 @@ namespace Welririx.Tests
             Assert.Equal(7, ((TimeSchedule)schedule.TimeSchedule).IntervalDays);
             Assert.Contains(TestData.Node(server, task), browser.Nodes());
 
+            browser.Post("OnSaveInfo|btn_Save|", Form + "ebTaskName", "second cleanup", Form + "uccTimeSchedule_uc_ebIntervalDays", "3");
+            Task second = TaskNamed("second cleanup");
+            Assert.Equal(3, ((TimeSchedule)second.Schedule[0].TimeSchedule).IntervalDays);
+            Assert.Equal(7, ((TimeSchedule)TaskNamed("weekly cleanup").Schedule[0].TimeSchedule).IntervalDays);
+            browser.Post("OnRun|button2|");
+            browser.Node("OnResetToIdle", TestData.Node(server, second));
+            Assert.Contains("The task cannot be reset: the batch manager has it.", browser.Html);
+
             browser.Node("OnTreeSelect", TestData.Node(server, task));
             Assert.Equal("weekly cleanup", browser.Value("ebTaskName"));
             Assert.Equal("14", browser.Value("ebDaysToKeep"));
             Assert.Equal("2026-12-11 02:00", browser.Value("ebStartingDate"));
             Assert.Matches("ebAvailableTasks\" value=\"Cleanup\" readonly", browser.Html);
 
-            browser.Post("OnSaveInfo|btn_Save|", Form + "ebTaskName", "daily cleanup", Form + "TaskScheduleControl_uc_ebDaysToKeep", "21");
+            browser.Post("OnSaveInfo|btn_Save|", Form + "ebTaskName", "daily cleanup", Form + "TaskScheduleControl_uc_ebDaysToKeep", "21",
+                Form + "uccTimeSchedule_uc_ebExpireDate", "2029-03-03");
             Task updated = TaskNamed("daily cleanup");
             Assert.Equal(task.TaskKey, updated.TaskKey);
             Assert.Equal("DaysToKeep=21", updated.Condition);
+            Assert.Equal(new System.DateTime(2029, 3, 3), ((TimeSchedule)updated.Schedule[0].TimeSchedule).ExpireDate);
+
+            browser.Node("OnTreeSelect", TestData.Node(server, task));
+            browser.Post("OnSaveInfo|btn_Save|", Form + "uccTimeSchedule_uc_ebExpireDate", "");
+            Assert.Equal(System.DateTime.MinValue, ((TimeSchedule)TaskNamed("daily cleanup").Schedule[0].TimeSchedule).ExpireDate);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace Welririx.Core.BatchProcessing
 
         public static IList<IBatchTaskProxy> GetBatchTasks(IServer server)
         {
-            return BatchManagerService.Entries(ServerId(server));
+            return server == null ? new List<IBatchTaskProxy>() : BatchManagerService.Entries(ServerId(server));
         }
 
         public static void HaltWelririxBatchTask(ISchedule schedule, ITask task)

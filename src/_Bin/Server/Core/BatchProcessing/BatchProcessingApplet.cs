@@ -2598,7 +2598,7 @@ namespace Welririx.Core.BatchProcessing
 
             oWhere = new DBOperativeCollection();
 
-            oWhere.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Schedule.TimeSchedule.ExpireDate", ComparisonOperator.GreaterThanOrEqual, ServerApplication.GetDateToday()));
+            oWhere.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Schedule.TimeSchedule.ExpireDate", ComparisonOperator.LessThan, ServerApplication.GetDateToday()));
             oResult = oSchedules.Load(oWhere);
 
             if (oResult.IsSuccess == true)
