@@ -1,4 +1,4 @@
-// Example of a calling module's batch task type: the class the batch manager runs for the "Cleanup" task type.
+// Example of a calling module's batch task types: the classes the batch manager runs for the configured task types.
 using System;
 using Welririx.Core;
 using Welririx.Core.BatchManager.BatchTasks;
@@ -26,5 +26,18 @@ namespace Welririx.Examples
                 ? new Result(0, ResultSeverity.Information, string.Format("Removed {0} task log entries older than {1} days.", removed, cleanup.DaysToKeep))
                 : result;
         }
+    }
+}
+
+namespace Welririx.Examples
+{
+    /// <summary>The class of the "Cleanup Archive" task type.</summary>
+    public class CleanupArchiveTask : CleanupTask
+    {
+    }
+
+    /// <summary>The class of the "Licensed Export" task type.</summary>
+    public class LicensedExportTask : CleanupTask
+    {
     }
 }

@@ -376,8 +376,19 @@ namespace Welririx.UI.Web
 
         internal string WindowTitle { get; set; }
 
-        /// <summary>Closes this applet's window; the parent's page shows again once its delegate has run.</summary>
+        /// <summary>Closes this applet's window; the parent's page shows again once its delegate has run (with no result).</summary>
         public Result CloseView()
+        {
+            return Close(ContainerId == null ? new object[0] : null);
+        }
+
+        public Result CloseModalView(params object[] returnValues)
+        {
+            return Close(returnValues);
+        }
+
+        /// <summary>Closes the applet; with return values, the parent runs the delegate it gave with them.</summary>
+        private Result Close(object[] returnValues)
         {
             CleanUpStateSettings();
             lock (Applets) Applets.Remove(Id);
@@ -386,18 +397,10 @@ namespace Welririx.UI.Web
                 Parent.Children.Remove(this);
                 if (HttpContext.Current != null && ContainerId == null)
                     HttpContext.Current.Items["Welririx.Show"] = Parent;
+                if (OnClosed != null && returnValues != null)
+                    Parent.PendingClose = new object[] { OnClosed, returnValues };
             }
             return Result.Success;
-        }
-
-        public Result CloseModalView(params object[] returnValues)
-        {
-            EventDelegate callback = OnClosed;
-            VisualApplet parent = Parent;
-            Result result = CloseView();
-            if (callback != null && parent != null)
-                parent.PendingClose = new object[] { callback, returnValues };
-            return result;
         }
 
         public void OpenErrorBox(Exception ex)
@@ -521,9 +524,13 @@ namespace Welririx.UI.Web
             return Result.Success;
         }
 
+        /// <summary>Asks each child applet that validates (OnValidate) and answers with their results.</summary>
         public Result ValidateChildApplets()
         {
-            return Result.Success;
+            Result result = Result.Success;
+            foreach (VisualApplet child in Children.Where(c => c.GetType().GetMethod("OnValidate", Type.EmptyTypes) != null).ToList())
+                result += CallChildApplet(new VisualDelegate(child), "OnValidate");
+            return result;
         }
     }
 

@@ -326,7 +326,7 @@ namespace Welririx.UI.Web.Controls
             if (!string.IsNullOrEmpty(Event))
                 WriteEventButton(writer, Text, Event, ClientID, "", Enabled);
             else if (!string.IsNullOrEmpty(Text) || PredefinedType != PredefinedButtons.None)
-                writer.Write("<b>{0}:</b>", Encode(Text ?? PredefinedType.ToString()));
+                writer.Write("<b>{0}:</b>", Encode((Text ?? PredefinedType.ToString()).TrimEnd(':')));
             foreach (MenuCommand command in contextMenu)
                 command.Render(writer, ClientID, "");
             writer.Write("</span> ");

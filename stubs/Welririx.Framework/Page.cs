@@ -157,6 +157,11 @@ namespace Welririx.UI.Web.Controls
             VisualApplet show = Context.Items["Welririx.Show"] as VisualApplet;
             if (show != null && show != Applet)
                 Response.Redirect(show.ViewUrl + "?aid=" + show.Id, true);
+            bool closed;
+            lock (VisualApplet.Applets)
+                closed = !VisualApplet.Applets.ContainsKey(Applet.Id);
+            if (show == null && closed)
+                Response.Redirect("~/", true);
         }
 
         /// <summary>The contained child applet whose view holds the control, if any.</summary>
@@ -252,7 +257,7 @@ namespace Welririx.UI.Web.Controls
                 Applet.SaveStateValue("Welririx.NavBar." + bar.ClientID, bar.Describe());
             foreach (Tree tree in VisualApplet.All<Tree>(this))
                 tree.Model = TreeModel(tree);
-            HeaderTitle = HeaderTitle ?? Applet.GetStateValue<string>("Welririx.Title") ?? Applet.WindowTitle;
+            HeaderTitle = HeaderTitle ?? Applet.GetStateValue<string>("Welririx.Title") ?? Applet.WindowTitle ?? Title;
             Applet.SaveStateValue("Welririx.Title", HeaderTitle);
             if (Form != null)
             {

@@ -73,6 +73,7 @@ namespace Welririx.Tests
             Assert.True(Exists(third));
 
             browser.Post("OnDeleteAllLogs|" + View + "btnDeleteAll|");
+            Assert.Contains("you are permanently deleting the batch manager log.", browser.Html);
             browser.Answer("Yes");
             Assert.False(Exists(third));
             Assert.Empty(browser.GridKeys());
@@ -115,6 +116,7 @@ namespace Welririx.Tests
             browser.Open("/?applet=Welririx.Core.BatchProcessing.SetCommonDateApplet");
 
             browser.Post("DefaultSaveRule|btnSave|", "CommonDate", "2026-12-24");
+            Assert.Contains("<h1>Batch Manager</h1>", browser.Html);
 
             foreach (Server server in new[] { first, second })
             {

@@ -24,6 +24,7 @@ namespace Welririx.Tests
             Assert.Contains("Root,Servers", browser.Nodes());
             Assert.Contains(TestData.Node(server), browser.Nodes());
             Assert.Contains(">" + server.Name + "</button>", html);
+            Assert.Contains("<b>Task:</b>", html);
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Welririx.Tests
             Assert.Contains("<td>Completed</td>", browser.Html);
 
             browser.Post("OnDeleteJobs|btnAction|", Grid, "1");
-            Assert.Contains("has already run", browser.Html);
+            Assert.Contains("has already run.</p>", browser.Html);
             browser.Answer("Continue");
             Assert.NotNull(Load(ran));
 
@@ -104,6 +104,7 @@ namespace Welririx.Tests
             Assert.Equal(Keys(first), search(new[] { Params + "JobName", prefix + "-a" }));
             Assert.Equal(Keys(second), search(new[] { Params + "JobName", prefix + "-?", Params + "Status", "Failed" }));
             Assert.Equal(Keys(first, second), search(new[] { Params + "Status", "", Params + "Moniker", "Cleanup" }));
+            Assert.Equal("", search(new[] { Params + "Moniker", "Cleanup Archive" }));
             Assert.Equal(Keys(first, second), search(new[] { Params + "Moniker", "Clean%" }));
             Assert.Equal("", search(new[] { Params + "Moniker", "Licensed Export" }));
             Assert.Equal(Keys(second), search(new[] { Params + "Moniker", "", Params + "ScheduledFrom", "2030-02-05", Params + "ScheduledTo", "2030-02-08" }));
@@ -121,8 +122,8 @@ namespace Welririx.Tests
         {
             string name = "add" + Guid.NewGuid().ToString("N").Substring(0, 6);
             DefaultServer(new DateTime(2026, 12, 1));
-            Browser browser = web.NewBrowser();
-            browser.Open("/?applet=Welririx.Billing.BillingCalendarSearchApplet");
+            Job old = AddJob(name + "-0", new DateTime(2030, 2, 27), 5);
+            Browser browser = Search(Params + "JobName", name + "%");
             browser.Post("OnAddJobs|btnAddJobs|");
             browser.Post("OnChangeTaskType|ebTaskType|", "ebTaskType", "Cleanup");
             Assert.Contains("ebDaysToKeep", browser.Html);
@@ -132,9 +133,13 @@ namespace Welririx.Tests
             browser.Post("OnDeleteScheduledDate|" + Dates + "|" + browser.GridKeys()[2]);
             browser.Post("OnEditScheduledDate|" + Dates + "|", Dates + "$r1$DaysToKeep", "11");
 
-            browser.Post("DefaultSaveRule|btnSave|", "ebJobName", name, "ebDescription", "weekly", "ebOrder", "3");
-
+            browser.Post("DefaultSaveRule|btnSave|", "ebJobName", name, "ebDescription", "weekly", "ebOrder", "3", "Swap_Condition_uc_ebDaysToKeep", "0");
+            Assert.Contains("Keep at least one day of entries.", browser.Html);
             JobCollection jobs = new JobCollection();
+            jobs.Load();
+            Assert.DoesNotContain(jobs.Cast<Job>(), j => j.JobName == name);
+            browser.Post("DefaultSaveRule|btnSave|", "Swap_Condition_uc_ebDaysToKeep", "5");
+
             jobs.Load();
             Job[] added = jobs.Cast<Job>().Where(j => j.JobName == name).OrderBy(j => j.ScheduledDate).ToArray();
             Assert.Equal(new[] { new DateTime(2030, 3, 1), new DateTime(2030, 3, 8) }, added.Select(j => j.ScheduledDate).ToArray());
@@ -147,6 +152,9 @@ namespace Welririx.Tests
             Assert.Contains("is scheduled before the common date", browser.Html);
             jobs.Load();
             Assert.DoesNotContain(jobs.Cast<Job>(), j => j.JobName == name + "-late");
+            browser.Post("DefaultCloseRule|btnClose|");
+            browser.Post("DefaultCloseRule|btnClose|");
+            Assert.Equal(Keys(new[] { old }.Concat(added).ToArray()), Shown(browser));
         }
 
         [Fact]
@@ -163,6 +171,9 @@ namespace Welririx.Tests
             Assert.Matches("ebDaysToKeep\" value=\"9\" readonly", browser.Html);
 
             browser.Post("InfoEditButtonClicked|btnEdit|");
+            browser.Post("DefaultUpdateRule|btnUpdate|", "Swap_Condition_uc_ebDaysToKeep", "0");
+            Assert.Contains("Keep at least one day of entries.", browser.Html);
+            Assert.Equal("9", Load(job).Conditions.Cast<IJobCondition>().Single().Value);
             browser.Post("DefaultUpdateRule|btnUpdate|", "Swap_Condition_uc_ebDaysToKeep", "12");
             Assert.Contains("The record was updated.", browser.Html);
             Assert.Equal("12", Load(job).Conditions.Cast<IJobCondition>().Single().Value);
@@ -175,6 +186,7 @@ namespace Welririx.Tests
 
             browser.Post("DefaultCloseRule|btnClose|");
             Assert.Contains("<h1>Billing Calendar</h1>", browser.Html);
+            Assert.Matches("(?s)data-key=\"" + job.JobKey + "\">(?:(?!</tr>).)*<td>12</td>", browser.Html);
         }
 
         [Fact]

@@ -119,6 +119,7 @@ namespace Welririx.Tests
             browser.Open("/");
 
             browser.Post("OnDeleteAllExpiredTasks|button3|");
+            Assert.Contains("By deleting all expired tasks, you are", browser.Html);
             browser.Answer("NO");
             Assert.Single(LogsOf(expiredSchedule));
 

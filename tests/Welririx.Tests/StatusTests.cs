@@ -37,6 +37,7 @@ namespace Welririx.Tests
             Browser browser = Queue(server, first, second);
 
             browser.Node("OnShowServerStatus", TestData.Node(server));
+            Assert.Contains("<h1>Batch Manager Status</h1>", browser.Html);
             Assert.Equal(first.TaskKey + ";" + second.TaskKey, string.Join(";", browser.GridKeys()));
             Assert.Contains("<th>Position</th>", browser.Html);
 

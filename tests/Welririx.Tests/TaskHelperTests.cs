@@ -18,8 +18,8 @@ namespace Welririx.Tests
             Assert.False(TaskHelper.GetTaskWithName("Licensed Export", out task, AccessUser.Current));
             Assert.NotNull(TaskHelper.GetTaskByName("Licensed Export"));
             Assert.Equal("Cleanup", TaskHelper.GetTaskByMoniker("welririx.examples.cleanuptask").Name);
-            Assert.Equal(new[] { "Welririx.Examples.CleanupTask", "Welririx.Examples.CleanupTask" }, TaskHelper.GetTaskByWildCard("Cleanup%").ToArray());
-            Assert.Equal("Welririx.Examples.CleanupTask.2", TaskHelper.GetTaskMonikerWithTaskType("Cleanup Archive", null, AccessUser.Current));
+            Assert.Equal(new[] { "Welririx.Examples.CleanupTask", "Welririx.Examples.CleanupArchiveTask" }, TaskHelper.GetTaskByWildCard("Cleanup%").ToArray());
+            Assert.Equal("Welririx.Examples.CleanupArchiveTask.2", TaskHelper.GetTaskMonikerWithTaskType("Cleanup Archive", null, AccessUser.Current));
             Assert.Throws<System.ArgumentException>(() => TaskHelper.GetTaskMonikerWithTaskType("Licensed Export", null, AccessUser.Current));
         }
 
@@ -27,7 +27,7 @@ namespace Welririx.Tests
         public void TheConditionAppletMonikerIsRelativeToTheTaskNamespaceUnlessItIsFull()
         {
             Assert.Equal("Welririx.Examples.CleanupConditionApplet", TaskHelper.GetUccMoniker("Welririx.Examples.CleanupTask", "1", "Welririx.Examples"));
-            Assert.Equal("Welririx.Examples.CleanupConditionApplet", TaskHelper.GetUccMoniker("Welririx.Examples.CleanupTask", "2", "Other"));
+            Assert.Equal("Welririx.Examples.CleanupConditionApplet", TaskHelper.GetUccMoniker("Welririx.Examples.CleanupArchiveTask", "2", "Other"));
             Assert.Null(TaskHelper.GetUccMoniker("Welririx.Examples.CleanupTask", "4", "Welririx.Examples"));
             Assert.Equal("Welririx.Examples.CleanupConditionApplet", TaskHelper.GetUccMoniker("Cleanup", null, AccessUser.Current));
         }
