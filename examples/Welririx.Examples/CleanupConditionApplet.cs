@@ -32,11 +32,6 @@ namespace Welririx.Examples
     {
         private CleanupCondition Condition { get { return (CleanupCondition)CompList.GetByID("Condition"); } }
 
-        public override Result InitView()
-        {
-            return InitView(null);
-        }
-
         public Result InitView(string condition)
         {
             CompList.Add(CleanupCondition.Parse(condition), "Condition");

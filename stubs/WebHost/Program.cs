@@ -187,25 +187,6 @@ namespace WebHost
 
         public override void SendResponseFromMemory(byte[] data, int length) { output.Write(data, 0, length); }
 
-        public override void SendResponseFromFile(string filename, long offset, long length)
-        {
-            using (var f = File.OpenRead(filename)) Copy(f, offset, length);
-        }
-
-        public override void SendResponseFromFile(IntPtr handle, long offset, long length)
-        {
-            using (var f = new FileStream(new Microsoft.Win32.SafeHandles.SafeFileHandle(handle, false), FileAccess.Read))
-                Copy(f, offset, length);
-        }
-
-        void Copy(Stream f, long offset, long length)
-        {
-            f.Seek(offset, SeekOrigin.Begin);
-            var rest = new MemoryStream();
-            f.CopyTo(rest);
-            output.Write(rest.GetBuffer(), 0, (int)(length < 0 ? rest.Length : Math.Min(length, rest.Length)));
-        }
-
         public override void FlushResponse(bool finalFlush) { }
 
         public override void EndOfRequest()

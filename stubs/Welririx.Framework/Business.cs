@@ -267,17 +267,15 @@ namespace Welririx.Core.Business
         }
     }
 
-    /// <summary>One failure of a bulk update: its result and the component it concerns.</summary>
+    /// <summary>One failure of a bulk update: its result.</summary>
     public class BulkUpdateError
     {
         public BulkUpdateError(Result result, object component)
         {
             Result = result;
-            Component = component;
         }
 
         public Result Result { get; private set; }
-        public object Component { get; private set; }
     }
 }
 

@@ -80,8 +80,7 @@ namespace Welririx.UI.Web.Controls
 
     public class CmdSetFocus : Command
     {
-        public CmdSetFocus(string controlId) { ControlId = controlId; }
-        public string ControlId { get; private set; }
+        public CmdSetFocus(string controlId) { }
     }
 
     public class CmdUpdateRecordSuccess : Command { }
@@ -90,14 +89,7 @@ namespace Welririx.UI.Web.Controls
     {
         public CmdChangeGridColumnVisibility(string gridId, string columnId, bool hide)
         {
-            GridId = gridId;
-            ColumnId = columnId;
-            Hide = hide;
         }
-
-        public string GridId { get; private set; }
-        public string ColumnId { get; private set; }
-        public bool Hide { get; private set; }
     }
 
     public class CmdSetDropDownBoxSelections : Command { }

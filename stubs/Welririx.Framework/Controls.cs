@@ -159,12 +159,6 @@ namespace Welririx.UI.Web.Controls
 
     public class RadioButton : WebControlBase
     {
-        public string Text { get; set; }
-
-        protected override void Render(HtmlTextWriter writer)
-        {
-            writer.Write("<label><input type=\"radio\" name=\"{0}\"/>{1}</label>", ClientID, Encode(Text));
-        }
     }
 
     public class Label : WebControlBase
@@ -720,7 +714,6 @@ namespace Welririx.UI.Web.Controls
         public bool MightHaveChildren { get; set; }
         public string ToolTip { get; set; }
         public string IconUrl { get; set; }
-        public string Message { get; set; }
         public List<MenuCommand> ContextMenu { get; private set; }
     }
 

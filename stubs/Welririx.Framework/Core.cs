@@ -50,21 +50,13 @@ namespace Welririx.Core
             if (b == null) return a;
             return b.Severity >= a.Severity ? b : a;
         }
-
-        public override string ToString()
-        {
-            return Message ?? Severity.ToString();
-        }
     }
 
     public class ResultException : Exception
     {
         public ResultException(Result result) : base(result.Message)
         {
-            Result = result;
         }
-
-        public Result Result { get; private set; }
     }
 
     /// <summary>The framework's "no value" markers: keys of 1 and less mean no record.</summary>

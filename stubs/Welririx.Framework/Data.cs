@@ -28,7 +28,6 @@ namespace Welririx.Core.Data
     {
         public IDOperativeByCommonID(string productFamily, string commonID)
         {
-            ProductFamily = productFamily;
             CommonID = commonID;
         }
 
@@ -45,7 +44,6 @@ namespace Welririx.Core.Data
             Value = value;
         }
 
-        public string ProductFamily { get; private set; }
         public string CommonID { get; private set; }
         public ComparisonOperator? Operator { get; private set; }
         public object Value { get; private set; }
@@ -423,7 +421,6 @@ namespace Welririx.Core.Data
 
     public class CDBSchema
     {
-        public TableInfo Table { get; set; }
     }
 
     public class SchemaTable
@@ -450,7 +447,7 @@ namespace Welririx.Core.Data
 
         public Result GenerateSchemaByCommonID(string productFamily, string tableCommonID, out CDBSchema schema)
         {
-            schema = new CDBSchema { Table = provider.Table(tableCommonID) };
+            schema = new CDBSchema();
             return Result.Success;
         }
     }

@@ -44,20 +44,13 @@ namespace Welririx.Search
             return PerformSearch(null, false);
         }
 
-        /// <summary>
-        /// Loads the grid's collection (its Moniker) with the operatives given and, unless they substitute for
-        /// them, the values of the bound search controls.
-        /// </summary>
+        /// <summary>Loads the grid's collection (its Moniker) with the operatives given.</summary>
         protected virtual Result PerformSearch(DBOperativeCollection wheres, bool substitute)
         {
             Grid grid = All<Grid>(Page).First(g => g.Moniker.Length > 0);
-            string family = grid.Moniker.Substring("Welririx.".Length, grid.Moniker.LastIndexOf('.') - "Welririx.".Length);
             DBOperativeCollection operatives = new DBOperativeCollection();
             if (wheres != null)
                 operatives.AddRange(wheres);
-            if (!substitute)
-                foreach (EditBox box in All<EditBox>(Page).Where(b => !string.IsNullOrEmpty(b.Bind) && !string.IsNullOrEmpty(b.Text)))
-                    operatives.Add(new IDOperativeByCommonID(family, box.Bind, box.Text.Contains("%") ? ComparisonOperator.Like : ComparisonOperator.Equal, box.Text));
             object collection = ComponentFactory.Create(grid.Moniker, CurrentUser);
             Result result = (Result)collection.GetType().GetMethod("Load", new[] { typeof(DBOperativeCollection) }).Invoke(collection, new object[] { operatives });
             grid.State.DataSource = ((System.Collections.IEnumerable)collection).Cast<object>().ToList();

@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Text.RegularExpressions;
 using Welririx.Core.BatchProcessing;
 using Welririx.Resources;
 using Xunit;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Welririx.Core.BatchProcessing;
 using Welririx.Examples;
 using Xunit;

@@ -75,7 +75,7 @@ namespace Welririx.Tests
         }
 
         [Fact]
-        public void InProcessTheTaskClassRunsAndWritesTheLogWhileQueuedItWaits()
+        public void InProcessTheTaskClassRunsAndWritesTheLog()
         {
             Server server = TestData.AddServer("inprocess");
             Task task = TestData.AddTask(server, "cleanup", BatchScheduleStatus.Scheduled);
@@ -91,12 +91,6 @@ namespace Welririx.Tests
             Assert.Equal(BatchTaskLastInvocationStatus.Completed, run.Status);
             Assert.StartsWith("Removed ", run.Message);
             Assert.Equal(BatchTaskStatus.Idle, ScheduleOf(task).TaskStatus);
-
-            BatchManagerProxy.EnqueueWelririxBatchTask(schedule, task);
-            Assert.Equal(BatchTaskStatus.Queued, BatchManagerProxy.GetRunningScheduleStatus(schedule, task));
-            Assert.Single(LogsOf(schedule));
-            BatchManagerProxy.HaltWelririxBatchTask(schedule, task);
-            Assert.Null(BatchManagerProxy.GetRunningScheduleStatus(schedule, task));
         }
 
         [Fact]

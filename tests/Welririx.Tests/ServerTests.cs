@@ -46,8 +46,12 @@ namespace Welririx.Tests
             browser.Post("OnSaveInfo|btn_Save|", Port, "7001");
             Assert.Equal("7001", Load(key).Port);
 
+            Server other = TestData.AddServer("other");
+            other.IsDefault = true;
+            other.Update();
             browser.Node("OnSetDefaultServer", "Root,Servers," + key);
             Assert.True(Load(key).IsDefault);
+            Assert.False(Load(other.ServerKey).IsDefault);
 
             browser.Node("OnDeleteServer", "Root,Servers," + key);
             browser.Answer("NO");
@@ -76,21 +80,6 @@ namespace Welririx.Tests
             Assert.Contains("The server cannot be deleted", browser.Html);
             Assert.DoesNotContain("__msgbox||YES", browser.Html);
             Assert.False(new Server { ServerKey = server.ServerKey }.LoadByKey().IsNoDataFound);
-        }
-
-        [Fact]
-        public void OnlyOneServerIsTheDefault()
-        {
-            Server first = TestData.AddServer("first");
-            Server second = TestData.AddServer("second");
-            first.IsDefault = true;
-            first.Update();
-
-            second.IsDefault = true;
-            second.Update();
-
-            Assert.False(Load(first.ServerKey).IsDefault);
-            Assert.True(Load(second.ServerKey).IsDefault);
         }
     }
 }

@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Text.RegularExpressions;
 using Welririx.Core.BatchProcessing;
 using Xunit;
 

@@ -141,7 +141,7 @@ namespace Welririx.Core.BatchProcessing
     {
         public Schedule() : base("SCHEDULE") { }
 
-        public int ScheduleKey { get { return Key; } set { Key = value; } }
+        public int ScheduleKey { get { return Key; } }
         public ITask Task { get { return Reference<Task>("TASK"); } set { SetReference("TASK", (Task)value); } }
         public IServer Server { get { return Reference<Server>("SERVER"); } }
         public ITimeSchedule TimeSchedule { get { return Reference<TimeSchedule>("TIMESCHEDULE"); } }
