@@ -154,6 +154,17 @@ namespace Welririx.Tests
             browser.Post("DefaultCloseRule|btnClose|");
             browser.Post("DefaultCloseRule|btnClose|");
             Assert.Equal(Keys(new[] { old }.Concat(added).ToArray()), Shown(browser));
+
+            browser.Post("DefaultSearchRule|btnSearch|", Params + "JobName", "nothing" + name + "%");
+            browser.Post("OnAddJobs|btnAddJobs|");
+            browser.Post("OnChangeTaskType|ebTaskType|", "ebTaskType", "Cleanup");
+            browser.Post("OnAddScheduledDate|" + Dates + "|", Dates + "$new$SCHEDULED", "2030-04-01", Dates + "$new$DaysToKeep", "7");
+            browser.Post("DefaultSaveRule|btnSave|", "ebJobName", name + "-empty", "Swap_Condition_uc_ebDaysToKeep", "5");
+            browser.Post("DefaultCloseRule|btnClose|");
+            Assert.DoesNotContain("__msgbox||", browser.Html);
+            Assert.Contains("<h1>Billing Calendar</h1>", browser.Html);
+            jobs.Load();
+            Assert.Contains(jobs.Cast<Job>(), j => j.JobName == name + "-empty");
         }
 
         [Fact]

@@ -374,7 +374,7 @@ namespace Welririx.Core.BatchProcessing
             GridState grdResult = this.GetControlValContaining<GridState>(GridControls[0].id);
             if (grdResult != null)
             {
-                DataViewPager pager = (DataViewPager)grdResult.DataSource;
+                DataViewPager pager = grdResult.DataSource as DataViewPager;
                 if (pager != null)
                 {
                     pager.RefreshPage();
