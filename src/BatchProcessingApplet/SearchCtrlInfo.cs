@@ -16,7 +16,7 @@ namespace Welririx.Core.BatchProcessing
                 this.format = MethodSet.GetObjectProperty(ctrl, "FormatType").ToString();
             }
 
-            if (this.bind == null || (this.bind.Length > 0 && this.bind.Substring(0, this.bind.LastIndexOf(".")) != "Job"))
+            if (this.bind == null || (this.bind.Length > 0 && (this.bind.LastIndexOf(".") < 0 || this.bind.Substring(0, this.bind.LastIndexOf(".")) != "Job")))
             {
                 this.bind = "";
                 this.moniker = "";

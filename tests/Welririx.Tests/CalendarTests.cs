@@ -105,6 +105,7 @@ namespace Welririx.Tests
             Assert.Equal(Keys(first, second), search(new[] { Params + "Status", "", Params + "Moniker", "Cleanup" }));
             Assert.Equal("", search(new[] { Params + "Moniker", "Cleanup Archive" }));
             Assert.Equal(Keys(first, second), search(new[] { Params + "Moniker", "Clean%" }));
+            Assert.Equal(Keys(first, second), search(new[] { Params + "Moniker", "welririx.examples.cleanuptask" }));
             Assert.Equal("", search(new[] { Params + "Moniker", "Licensed Export" }));
             Assert.Equal(Keys(second), search(new[] { Params + "Moniker", "", Params + "ScheduledFrom", "2030-02-05", Params + "ScheduledTo", "2030-02-08" }));
             Assert.Equal(Keys(first), search(new[] { Params + "ScheduledFrom", "", Params + "ScheduledTo", "", Params + "DaysToKeep", "30" }));
@@ -131,6 +132,10 @@ namespace Welririx.Tests
             browser.Post("OnAddScheduledDate|" + Dates + "|", Dates + "$new$SCHEDULED", "2030-03-15", Dates + "$new$DaysToKeep", "9");
             browser.Post("OnDeleteScheduledDate|" + Dates + "|" + browser.GridKeys()[2]);
             browser.Post("OnEditScheduledDate|" + Dates + "|", Dates + "$r1$DaysToKeep", "11");
+
+            browser.Post("OnClickSaveAndClose|btnSaveAndClose|", "Swap_Condition_uc_ebDaysToKeep", "5");
+            Assert.Contains("<h1>Add Billing Calendar Jobs</h1>", browser.Html);
+            Assert.Contains("Required", browser.Html);
 
             browser.Post("DefaultSaveRule|btnSave|", "ebJobName", name, "ebDescription", "weekly", "ebOrder", "3", "Swap_Condition_uc_ebDaysToKeep", "0");
             Assert.Contains("Keep at least one day of entries.", browser.Html);
@@ -197,6 +202,14 @@ namespace Welririx.Tests
             browser.Post("DefaultCloseRule|btnClose|");
             Assert.Contains("<h1>Billing Calendar</h1>", browser.Html);
             Assert.Matches("(?s)data-key=\"" + job.JobKey + "\">(?:(?!</tr>).)*<td>12</td>", browser.Html);
+        }
+
+        [Fact]
+        public void ASearchControlBoundOutsideTheJobIsNoJobColumn()
+        {
+            SearchCtrlInfo info = new SearchCtrlInfo();
+            info.SetControlProperties(new Welririx.UI.Web.Controls.EditBox { ID = "DaysToKeep", Bind = "DaysToKeep" });
+            Assert.Equal("", info.bind);
         }
 
         [Fact]

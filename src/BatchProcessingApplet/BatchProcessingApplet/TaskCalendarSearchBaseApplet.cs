@@ -156,6 +156,7 @@ namespace Welririx.Core.BatchProcessing
                     }
                     result += DefaultSearchRule();
                 }
+                job.Dispose();
             }
 
             return result;
@@ -558,7 +559,7 @@ namespace Welririx.Core.BatchProcessing
 
                 if (ctrl.id.ToUpper() == "MONIKER" && op != ComparisonOperator.HasData)
                 {
-                    value = this.GetControlValueContaining<string>(ctrl.id).Trim();
+                    value = this.GetControlValueContaining<string>(ctrl.id).Trim().ToUpper();
 
                     if (op == ComparisonOperator.Equal)
                     {
@@ -586,7 +587,7 @@ namespace Welririx.Core.BatchProcessing
                             pager.Where += ")";
                         }
 
-                        op = monikers.Count == 0 ? ComparisonOperator.Equal : ComparisonOperator.HasData;
+                        op = (monikers == null || monikers.Count == 0) ? ComparisonOperator.Equal : ComparisonOperator.HasData;
                     }
 
                 }

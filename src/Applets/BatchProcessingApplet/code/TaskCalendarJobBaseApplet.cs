@@ -210,7 +210,7 @@ namespace Welririx.Core.BatchProcessing
                     result = result + base.Page.AddCommand(new CmdSetFocus(JOB_NAME_EDITBOX));
 
                     _previousTask = (string)args[0];
-                    result = this.TaskTypeChanged((string)args[0]);
+                    result += this.TaskTypeChanged((string)args[0]);
                 }
             }
             return result;

@@ -397,6 +397,10 @@ namespace Welririx.Core.BatchProcessing
 					}
 				}
 			}
+			else
+			{
+				canClose = false;
+			}
 
 			if (result.HasFailed && errors.Count > 0)
 			{

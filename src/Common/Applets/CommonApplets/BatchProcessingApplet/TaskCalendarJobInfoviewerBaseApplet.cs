@@ -143,6 +143,7 @@ namespace Welririx.Core.BatchProcessing
             catch (Exception ex)
             {
                 OpenErrorBox(ex);
+                retVal = new Result(-1, ResultSeverity.Error, ex);
             }
 
             return retVal;
