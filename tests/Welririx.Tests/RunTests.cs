@@ -58,6 +58,7 @@ namespace Welririx.Tests
             Assert.Contains(">queued (Queued)</button>", browser.Html);
             browser.Post("OnHalt|button2|");
             Assert.Equal(new[] { "Schedule " + ScheduleOf(task).ScheduleKey + " was halted." }, LogsOf(ScheduleOf(task)).Select(l => l.Message).ToArray());
+            Assert.Equal(BatchTaskStatus.Idle, ScheduleOf(task).TaskStatus);
 
             browser.Node("OnResetToIdle", TestData.Node(server, task));
             Assert.Equal(BatchTaskStatus.Idle, ScheduleOf(task).TaskStatus);

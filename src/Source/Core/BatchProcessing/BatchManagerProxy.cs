@@ -24,7 +24,11 @@ namespace Welririx.Core.BatchProcessing
 
         public static void HaltWelririxBatchTask(ISchedule schedule, ITask task)
         {
-            BatchManagerService.Halt(ServerId(schedule.Server), schedule.ScheduleKey);
+            if (BatchManagerService.Halt(ServerId(schedule.Server), schedule.ScheduleKey))
+            {
+                schedule.TaskStatus = BatchTaskStatus.Idle;
+                schedule.Update();
+            }
         }
 
         /// <summary>What the batch manager does with the schedule, or null when it does not have it.</summary>

@@ -34,6 +34,7 @@ namespace Welririx.Core.BatchProcessing
 		#region Internal State
 		private const string TaskKeyStateKey = "taskKey";
 		private const string ServerKeyStateKey = "serverKey";
+		private const string FilterByUserStateKey = "filterByUser";
 
 		private int? _taskKey = null;
 		private int? _serverKey = null;
@@ -96,11 +97,16 @@ namespace Welririx.Core.BatchProcessing
 		{
 			get
 			{
+				if (!_filterByUser.HasValue)
+				{
+					_filterByUser = (bool?)GetStateValue(FilterByUserStateKey);
+				}
 				return _filterByUser.HasValue && _filterByUser.Value ? true : false;
 			}
 			set
 			{
 				_filterByUser = value;
+				SaveStateValue(FilterByUserStateKey, value);
 			}
 		}
 
@@ -216,6 +222,7 @@ namespace Welririx.Core.BatchProcessing
 			base.CleanUpStateSettings();
 			ClearStateValue(TaskKeyStateKey);
 			ClearStateValue(ServerKeyStateKey);
+			ClearStateValue(FilterByUserStateKey);
 		}
 
 		public Result OnRefresh()

@@ -254,6 +254,10 @@ namespace Welririx.Core.BatchProcessing
                     }
                 }
             }
+            if (oResult.HasFailed)
+            {
+                this.OpenMessageBox(oResult.Message, CmdShowMessageBox.MessageBoxType.Error);
+            }
         }
 
         public Result OnShowAvailableTasks()
@@ -481,7 +485,7 @@ namespace Welririx.Core.BatchProcessing
 
                 oResult += this.LoadSubTask(tokens, lasttoken);
                 CmdSwapView oCommand;
-                oResult = this.SwapView("UserControlContainer", PagePath + @"/SubTask.ascx", out oCommand);
+                oResult += this.SwapView("UserControlContainer", PagePath + @"/SubTask.ascx", out oCommand);
 
                 if (oResult.IsSuccess == true)
                 {
@@ -1666,7 +1670,7 @@ namespace Welririx.Core.BatchProcessing
             ISubBatchTaskCollection oSubBatchTask = (ISubBatchTaskCollection)ServerApplication.NewComponent(m_Moniker_SubBatchTaskCollection, CurrentUser);
             DBOperativeCollection oWhere2 = new DBOperativeCollection();
             oWhere2.Add(new IDOperativeByCommonID("Core.BatchProcessing", "SubBatchTask.ParentKey", ComparisonOperator.Equal, lasttoken));
-            oSubBatchTask.Load(oWhere2);
+            oResult = oSubBatchTask.Load(oWhere2);
             foreach (ISubBatchTask oSubTask in oSubBatchTask)
             {
 
@@ -2059,6 +2063,7 @@ namespace Welririx.Core.BatchProcessing
 
                                     if (uccMoniker == null)
                                     {
+                                        this.CurrentUser.RollBackTransaction("BatchProcessingApplet_AddTask");
                                         return TaskHelper.ShowInvalidUCCError(this);
                                     }
 
@@ -2399,6 +2404,7 @@ namespace Welririx.Core.BatchProcessing
             {
 
                 this.OpenErrorBox(e);
+                oResult = new Result(-1, ResultSeverity.Error, e);
 
             }
             return oResult;
@@ -2623,7 +2629,7 @@ namespace Welririx.Core.BatchProcessing
                         foreach (ITaskLog oTaskLog in oTaskLogs)
                         {
                             //delete taslog
-                            oResult = oTaskLog.BeginTransaction("DeleteTaskLog");
+                            oResult += oTaskLog.BeginTransaction("DeleteTaskLog");
 
                             oResult += oTaskLog.Delete();
 
@@ -2877,7 +2883,7 @@ namespace Welririx.Core.BatchProcessing
             Result rslt = oServer.LoadByKey();
             CmdSwapView oCommand;
 
-            rslt = this.SwapView("UserControlContainer", PagePath + @"/AddServers.ascx", out oCommand);
+            rslt += this.SwapView("UserControlContainer", PagePath + @"/AddServers.ascx", out oCommand);
             this.SaveStateValue("CurrentUCC", "AddServers.ascx");
             this.SaveStateValue("CurrentState", BatchProcessingApplet.m_UpdateState);
 
