@@ -16,6 +16,8 @@ namespace Welririx.Tests
         public void TheWindowListsTheLicensedTaskTypesByNameAndFiltersByPattern()
         {
             Browser browser = web.NewBrowser();
+            browser.Open("/?applet=Welririx.Core.BatchProcessing.AvailableTasksApplet");
+            Assert.Equal(new[] { "Cleanup", "Cleanup Archive" }, browser.GridKeys());
             browser.Open("/?applet=Welririx.Core.BatchProcessing.AvailableTasksApplet&arg=");
             Assert.Equal(new[] { "Cleanup", "Cleanup Archive" }, browser.GridKeys());
 

@@ -35,5 +35,23 @@ namespace Welririx.Tests
             Assert.True(watched.HasChanges);
             File.Delete(path);
         }
+
+        [Fact]
+        public void AnElementGoesAfterItsReferenceAndFailuresReachTheCaller()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid().ToString("N"));
+            string path = Path.Combine(folder, "tasks.xml");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(path, "<configuration><task name=\"a\"/><task name=\"b\"/></configuration>");
+            ConfigFileReader reader = new ConfigFileReader(path);
+            reader.SelectNodes("/configuration/task");
+
+            reader.InsertElementAfter((System.Xml.XmlElement)(System.Xml.XmlNode)reader.CreateElement("task", "name=c"), reader[0]);
+            Assert.Equal("<configuration><task name=\"a\" /><task name=\"c\" /><task name=\"b\" /></configuration>", reader.FirstChild.OuterXml);
+
+            Assert.Throws<FileNotFoundException>(() => new ConfigFileReader(path + ".missing"));
+            Directory.Delete(folder, true);
+            Assert.Throws<DirectoryNotFoundException>(() => reader.Save());
+        }
     }
 }

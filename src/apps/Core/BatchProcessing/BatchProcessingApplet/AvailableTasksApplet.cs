@@ -42,7 +42,7 @@ namespace Welririx.Core.BatchProcessing
         protected override Result InitialLoad()
         {
             base.InitialLoad();
-            _initValue = (string)GetStateValue("initValue");
+            _initValue = (string)GetStateValue("initValue") ?? String.Empty;
 
             EditBox eb = FindControl("ebName") as EditBox;
             if (eb != null)

@@ -137,17 +137,18 @@ namespace Welririx.Core.BatchProcessing
                     if (int.TryParse(state.SelectedRows[i].Cells[0].Value.ToString(), out taskLogKey))
                     {
                         batchTaskLog.TaskLogKey = taskLogKey;
-                        r = r + batchTaskLog.LoadByKey();
+                        Result row = batchTaskLog.LoadByKey();
 
-                        if (r.IsSuccess)
+                        if (row.IsSuccess)
                         {
-                            r = batchTaskLog.BeginTransaction("DeleteTaskLogEntry");
-                            r = r + batchTaskLog.Delete();
-                            if (r.IsSuccess)
+                            row = batchTaskLog.BeginTransaction("DeleteTaskLogEntry");
+                            row = row + batchTaskLog.Delete();
+                            if (row.IsSuccess)
                                 batchTaskLog.CommitTransaction("DeleteTaskLogEntry");
                             else
                                 batchTaskLog.RollBackTransaction("DeleteTaskLogEntry");
                         }
+                        r = r + row;
                     }
                 }
 

@@ -133,6 +133,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -144,6 +145,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -155,6 +157,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -166,6 +169,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -235,6 +239,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -259,6 +264,7 @@ namespace Welririx.Core.Reports
                     xwatcher.Path = fileInfo.DirectoryName;
                     xwatcher.Filter = fileInfo.Name;
                     xwatcher.NotifyFilter = NotifyFilters.LastWrite;
+                    xwatcher.Changed -= new FileSystemEventHandler(ConfigFileChanged);
                     xwatcher.Changed += new FileSystemEventHandler(ConfigFileChanged);
                     xwatcher.EnableRaisingEvents = true;
                 }
@@ -310,6 +316,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -325,6 +332,7 @@ namespace Welririx.Core.Reports
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -356,16 +364,18 @@ namespace Welririx.Core.Reports
 
         public void InsertElementAfter(ConfigFileNode newnode, XmlNode refnode)
         {
+            refnode.ParentNode.InsertAfter(newnode, refnode);
         }
 
         public void InsertElementAfter(XmlElement newnode, XmlNode refnode)
         {
             try
             {
-                doc.LastChild.AppendChild(newnode);
+                refnode.ParentNode.InsertAfter(newnode, refnode);
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
