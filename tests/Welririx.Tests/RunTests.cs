@@ -60,6 +60,9 @@ namespace Welririx.Tests
             Assert.Equal(new[] { "Schedule " + ScheduleOf(task).ScheduleKey + " was halted." }, LogsOf(ScheduleOf(task)).Select(l => l.Message).ToArray());
             Assert.Equal(BatchTaskStatus.Idle, ScheduleOf(task).TaskStatus);
 
+            Schedule stuck = ScheduleOf(task);
+            stuck.TaskStatus = BatchTaskStatus.Running;
+            stuck.Update();
             browser.Node("OnResetToIdle", TestData.Node(server, task));
             Assert.Equal(BatchTaskStatus.Idle, ScheduleOf(task).TaskStatus);
         }
