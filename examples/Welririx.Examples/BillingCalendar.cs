@@ -25,8 +25,8 @@ namespace Welririx.Billing
             return CallChildApplet("Welririx.Billing.BillingCalendarAddJobsApplet", new EventDelegate(JobViewerClosed), "Add Billing Calendar Jobs");
         }
 
-        protected override Result SetSwapSearchParamsUccProperties(UserControlContainer containter) { return Result.Success; }
-        protected override Result SetSwapGridUccProperties(UserControlContainer containter) { return Result.Success; }
+        protected override Result SetSwapSearchParamsUccProperties(UserControlContainer container) { return Result.Success; }
+        protected override Result SetSwapGridUccProperties(UserControlContainer container) { return Result.Success; }
     }
 
     public class BillingCalendarAddJobsApplet : TaskCalendarAddJobsBaseApplet

@@ -423,8 +423,8 @@ namespace Welririx.Core.BatchProcessing
                             int index = ucc.ClientID.IndexOf("uccTimeSchedule");
                             if (index > 0)
                             {
-                                string pageDecoratorID2 = ucc.ClientID.Substring(0, index);
-                                this.SaveStateValue("UCCTimeSchedulePrefix", pageDecoratorID2);
+                                string timeSchedulePrefix = ucc.ClientID.Substring(0, index);
+                                this.SaveStateValue("UCCTimeSchedulePrefix", timeSchedulePrefix);
                             }
 
                             this.ShowTimeSchedule(timeScheduleType, monikerClass, sTaskType);
@@ -688,8 +688,8 @@ namespace Welririx.Core.BatchProcessing
                         int index = ucc.ClientID.IndexOf("uccTimeSchedule");
                         if (index > 0)
                         {
-                            string pageDecoratorID2 = ucc.ClientID.Substring(0, index);
-                            this.SaveStateValue("UCCTimeSchedulePrefix", pageDecoratorID2);
+                            string timeSchedulePrefix = ucc.ClientID.Substring(0, index);
+                            this.SaveStateValue("UCCTimeSchedulePrefix", timeSchedulePrefix);
                         }
 
                         string monikerClass = oTask.Moniker;
@@ -806,8 +806,8 @@ namespace Welririx.Core.BatchProcessing
             }
             else
             {
-                string ucc = this.GetControlName("chkUseCalendar");
-                isChecked = (bool)this.GetControlValue(ucc);
+                string fieldName = this.GetControlName("chkUseCalendar");
+                isChecked = (bool)this.GetControlValue(fieldName);
             }
             return isChecked;
         }
@@ -843,8 +843,8 @@ namespace Welririx.Core.BatchProcessing
         public Result HideConditionsUCC()
         {
             Result result = Result.Success;
-            string ebAvlTaskName = (string)this.GetStateValue("TaskPageDecoratorID");
-            result += SwapView(ebAvlTaskName + "TaskScheduleControl", PagePath + @"/TaskTypeBlank.ascx");
+            string pageDecoratorID = (string)this.GetStateValue("TaskPageDecoratorID");
+            result += SwapView(pageDecoratorID + "TaskScheduleControl", PagePath + @"/TaskTypeBlank.ascx");
             return result;
         }
         #endregion
@@ -985,26 +985,26 @@ namespace Welririx.Core.BatchProcessing
                     }
                     if ((string)GetStateValue("CurrentUCC") == "Task.ascx")
                     {
-                        string sufix = (string)GetStateValue("TaskPageDecoratorID"); 
+                        string pageDecoratorID = (string)GetStateValue("TaskPageDecoratorID"); 
                         if (TaskHelper.IsInspectionSchedule(moniker, sTaskType))
                         {
-                            oResult += this.AddChildAppletEx(null, uccMoniker, sufix +
+                            oResult += this.AddChildAppletEx(null, uccMoniker, pageDecoratorID +
                                 "TaskScheduleControl", null, sTempCondition, TaskHelper.DetermineInspSource(sTaskType));
                         }
                         else if (TaskHelper.IsGroupInspectionSchedule(moniker, sTaskType))
                         {
-                            oResult += this.AddChildAppletEx(null, uccMoniker, sufix +
+                            oResult += this.AddChildAppletEx(null, uccMoniker, pageDecoratorID +
                                 "TaskScheduleControl", null, sTempCondition, TaskHelper.DetermineInspSource(sTaskType));
                         }
                         else if (TaskHelper.IsCassTask(moniker, sTaskType))
                         {
-                            oResult += this.AddChildAppletEx(null, uccMoniker, sufix +
+                            oResult += this.AddChildAppletEx(null, uccMoniker, pageDecoratorID +
                                 "TaskScheduleControl", null, sTempCondition, sTaskType);
                         }
                         else
                         {
 
-                            oResult += this.AddChildAppletEx(null, uccMoniker, sufix +
+                            oResult += this.AddChildAppletEx(null, uccMoniker, pageDecoratorID +
                                 "TaskScheduleControl", null, sTempCondition);
                         }
                     }
@@ -1419,11 +1419,11 @@ namespace Welririx.Core.BatchProcessing
                                             }
                                             else
                                             {
-                                                string m2 = "";
-                                                ServerApplication.Strings.LoadLocalString(ref m2, this, "SubTaskDeleteError");
+                                                string msg = "";
+                                                ServerApplication.Strings.LoadLocalString(ref msg, this, "SubTaskDeleteError");
                                                 if (oResult.Code == 6012)
                                                 {
-                                                    oResult += new Result(0, ResultSeverity.Error, m2);
+                                                    oResult += new Result(0, ResultSeverity.Error, msg);
                                                 }
 
                                             }
@@ -1565,20 +1565,20 @@ namespace Welririx.Core.BatchProcessing
             oDBSortOrder.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.TaskKey", OrderByDirection.Ascending));
 
             //Looking for top level tasks only: tasks that do not have parents.
-            DBOperativeCollection oWhere2 = new DBOperativeCollection();
-            oWhere2.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.Schedule.Server", ComparisonOperator.Equal, lasttoken));
-            DBOperativeCollection oWhere3 = new DBOperativeCollection();
-            oWhere3.Add(new IDOperativeByCommonID("Core.BatchProcessing", "SubBatchTask.ChildKey.TaskKey"));
-            DBSubQuery sq = new DBSubQuery(oWhere3);
-            oWhere2.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.TaskKey", ComparisonOperator.NotIn, sq));
+            DBOperativeCollection oWhere = new DBOperativeCollection();
+            oWhere.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.Schedule.Server", ComparisonOperator.Equal, lasttoken));
+            DBOperativeCollection oChildTaskKeys = new DBOperativeCollection();
+            oChildTaskKeys.Add(new IDOperativeByCommonID("Core.BatchProcessing", "SubBatchTask.ChildKey.TaskKey"));
+            DBSubQuery sq = new DBSubQuery(oChildTaskKeys);
+            oWhere.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.TaskKey", ComparisonOperator.NotIn, sq));
             if (!showAll)
             {
-                oWhere2.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.Schedule.ScheduleStatus",
+                oWhere.Add(new IDOperativeByCommonID("Core.BatchProcessing", "Task.Schedule.ScheduleStatus",
                     ComparisonOperator.Equal, (int)BatchScheduleStatus.Scheduled));
             }
 
             ITaskCollection oTasks = NewComponent<ITaskCollection>(CurrentUser);
-            oResult = oTasks.Load(null, oWhere2, oDBSortOrder, true, true);
+            oResult = oTasks.Load(null, oWhere, oDBSortOrder, true, true);
             int scheduleCount = 0;
             ISchedule oSchedule = null;
             try
@@ -1668,9 +1668,9 @@ namespace Welririx.Core.BatchProcessing
             Welririx.Core.ServerApplication.Strings.LoadLocalString(ref DisableSubTask, this, "SubTaskDeletion");
 
             ISubBatchTaskCollection oSubBatchTask = (ISubBatchTaskCollection)ServerApplication.NewComponent(m_Moniker_SubBatchTaskCollection, CurrentUser);
-            DBOperativeCollection oWhere2 = new DBOperativeCollection();
-            oWhere2.Add(new IDOperativeByCommonID("Core.BatchProcessing", "SubBatchTask.ParentKey", ComparisonOperator.Equal, lasttoken));
-            oResult = oSubBatchTask.Load(oWhere2);
+            DBOperativeCollection oWhere = new DBOperativeCollection();
+            oWhere.Add(new IDOperativeByCommonID("Core.BatchProcessing", "SubBatchTask.ParentKey", ComparisonOperator.Equal, lasttoken));
+            oResult = oSubBatchTask.Load(oWhere);
             foreach (ISubBatchTask oSubTask in oSubBatchTask)
             {
 
@@ -1734,9 +1734,9 @@ namespace Welririx.Core.BatchProcessing
         private string GetTaskMoniker(string decoratorID)
         {
             //  Get the chosen task moniker
-            String script = (string)this.GetControlValue((string)GetStateValue(decoratorID) + "ebAvailableTasks");
+            String taskName = (string)this.GetControlValue((string)GetStateValue(decoratorID) + "ebAvailableTasks");
 
-           return TaskHelper.GetTaskMonikerWithTaskType(script, this, CurrentUser);
+           return TaskHelper.GetTaskMonikerWithTaskType(taskName, this, CurrentUser);
         }
         /// <summary>
         /// This function Saves SubBatchTask Information
@@ -1949,9 +1949,9 @@ namespace Welririx.Core.BatchProcessing
                         {
                             oResult += oTask.Update();
                         }
-                        string stringID = String.Join(",", strNodeIdTokens, 0, strNodeIdTokens.Length - 1);
+                        string parentNodeId = String.Join(",", strNodeIdTokens, 0, strNodeIdTokens.Length - 1);
 
-                        TreeNodeWeb oNodeWeb = new TreeNodeWeb(stringID + "," + oTask.TaskKey, oTask.TaskName);
+                        TreeNodeWeb oNodeWeb = new TreeNodeWeb(parentNodeId + "," + oTask.TaskKey, oTask.TaskName);
                         oNodeWeb.IconUrl = @"none";
 
                         string strAdd = "Add";
@@ -2912,20 +2912,20 @@ namespace Welririx.Core.BatchProcessing
                 this.SwapView((string)GetStateValue("UCCTimeSchedulePrefix") + "uccTimeSchedule", PagePath + @"/TimeScheduleWithoutTaskRepeat.ascx");
             }
 
-            DropDownBox ebFrequency = this.FindControl("ddFrequency") as DropDownBox;
+            DropDownBox ddFrequency = this.FindControl("ddFrequency") as DropDownBox;
 
             if (repeating)
             {
-                if (ebFrequency != null)
+                if (ddFrequency != null)
                 {
-                    ebFrequency.SelectedText = "Recurring";
+                    ddFrequency.SelectedText = "Recurring";
                 }
             }
             else
             {
-                if (ebFrequency != null)
+                if (ddFrequency != null)
                 {
-                    ebFrequency.SelectedText = "Once";
+                    ddFrequency.SelectedText = "Once";
                 }
             }
         }

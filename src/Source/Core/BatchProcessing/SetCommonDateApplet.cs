@@ -47,13 +47,13 @@ namespace Welririx.Core.BatchProcessing
 
             System.DateTime commonDate = base.GetControlValContaining<DateTime>("CommonDate");
 
-            using (IServerCollection batch = ServerApplication.NewComponent<IServerCollection>())
+            using (IServerCollection servers = ServerApplication.NewComponent<IServerCollection>())
             {
-                result = batch.Load();
+                result = servers.Load();
 
                 if (result.IsSuccess && (!result.IsNoDataFound))
                 {
-                    result = batch.SetCommonDate(commonDate.Date);
+                    result = servers.SetCommonDate(commonDate.Date);
                 }
 
                 if (result.IsSuccess)

@@ -43,18 +43,18 @@ namespace Welririx.Core.BatchProcessing
 					{
 						if (gridState.UpdatedRows != null && gridState.UpdatedRows.Count > 0)
 						{
-							string job = NullDefault.StringDefault;
+							string jobKey = NullDefault.StringDefault;
 							DataRow row;
 							IEnumerator itGridUpdateRows = gridState.UpdatedRows.GetEnumerator();
 							while (itGridUpdateRows.MoveNext())
 							{
 								GridState.GridRow gridUpdateRow = (GridState.GridRow)itGridUpdateRows.Current;
-								job = (string)gridUpdateRow.Cells["JOBKEY"].Value;
+								jobKey = (string)gridUpdateRow.Cells["JOBKEY"].Value;
 								IEnumerator itRows = dataView.Table.Rows.GetEnumerator();
 								while (itRows.MoveNext())
 								{
 									row = (DataRow)itRows.Current;
-									if (job == row["JOBKEY"].ToString())
+									if (jobKey == row["JOBKEY"].ToString())
 									{
 										foreach (GridColumn column in gridState.Columns)
 										{
@@ -173,15 +173,15 @@ namespace Welririx.Core.BatchProcessing
 					{
 						if (gridState.DeletedKeys != null && gridState.DeletedKeys.Count > 0)
 						{
-							string job = NullDefault.StringDefault;
+							string jobKey = NullDefault.StringDefault;
 							IEnumerator itGridDelKeys = gridState.DeletedKeys.GetEnumerator();
 							while (itGridDelKeys.MoveNext())
 							{
 								Object gridDelKey = itGridDelKeys.Current;
-								job = gridDelKey.ToString();
+								jobKey = gridDelKey.ToString();
 								foreach (DataRow row in dataView.Table.Rows)
 								{
-									if (job == row["JOBKEY"].ToString())
+									if (jobKey == row["JOBKEY"].ToString())
 									{
 										row.Delete();
 										break;
@@ -319,7 +319,7 @@ namespace Welririx.Core.BatchProcessing
 								{
 									string jobName = (string)GetControlValue(JOB_NAME_EDITBOX);
 									int order = Converter.CastToInt(GetControlValue(ORDER_EDITBOX));
-									string taskName = GetCurentTaskName();
+									string taskName = GetCurrentTaskName();
 									string taskMoniker = TaskHelper.GetTaskMoniker(taskName, this, CurrentUser);
 									string description = (string)GetControlValue(JOB_DESCRIPTION);
 

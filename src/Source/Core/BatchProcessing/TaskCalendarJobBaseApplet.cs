@@ -165,7 +165,7 @@ namespace Welririx.Core.BatchProcessing
             Result result = Result.Success;
 
             //Only respond to a change in the trigger if the string length is > 0 and it's different than the current one
-            string name = GetCurentTaskName();
+            string name = GetCurrentTaskName();
             if (name.Length > 0 && !name.Contains("%") && _previousTask != name) //the != name condition is to prevent firing twice onChange()
             {
                 result = this.TaskTypeChanged(name);
@@ -187,7 +187,7 @@ namespace Welririx.Core.BatchProcessing
             //Create delegate to handle the event of poulating the Task Type from a child applet
             EventDelegate delegateOnAvailableTasksClosed = new EventDelegate(this.OnAvailableTasksClosed);
             //Set the applet parameters
-            string name = GetCurentTaskName();
+            string name = GetCurrentTaskName();
             _previousTask = name;
             result = base.CallChildApplet(AVAILABLE_TASKS_APPLET, delegateOnAvailableTasksClosed, name, this.UseCalendarType);
             return result;
@@ -322,7 +322,7 @@ namespace Welririx.Core.BatchProcessing
         /// Returns the string representation of the current task name
         /// </summary>
         /// <returns></returns>
-        protected string GetCurentTaskName()
+        protected string GetCurrentTaskName()
         {
             string name = (string)GetControlValue(TASK_TYPE_EDITBOX); ;
             return name;

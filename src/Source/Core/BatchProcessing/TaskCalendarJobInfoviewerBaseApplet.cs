@@ -249,7 +249,7 @@ namespace Welririx.Core.BatchProcessing
 						{
 							try
 							{
-								string taskName = GetCurentTaskName();
+								string taskName = GetCurrentTaskName();
 								string taskMoniker = TaskHelper.GetTaskMoniker(taskName, this, CurrentUser);
 
 								Object condition = null;

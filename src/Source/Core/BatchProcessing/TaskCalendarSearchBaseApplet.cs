@@ -57,8 +57,8 @@ namespace Welririx.Core.BatchProcessing
 
         public abstract Result OnAddJobs();
         protected abstract ConfigurationNew.Derived.BatchProcessing.BatchProcessingConfig.UseCalendarType UseCalendarType { get; }
-        protected abstract Result SetSwapSearchParamsUccProperties(UserControlContainer containter);
-        protected abstract Result SetSwapGridUccProperties(UserControlContainer containter);
+        protected abstract Result SetSwapSearchParamsUccProperties(UserControlContainer container);
+        protected abstract Result SetSwapGridUccProperties(UserControlContainer container);
         #endregion
 
         #region Custom Properties
@@ -674,10 +674,10 @@ namespace Welririx.Core.BatchProcessing
                         string queryValue = CurrentUser.GetProvider().Dialect.CreateParameterName(ctrl.id);
 
                         //Now we convert the current test value into an enum
-                        object enu = Enum.Parse(type, value);
+                        object enumValue = Enum.Parse(type, value);
 
                         //Now we add the Filter parameter to the search Parameters for the search to be performed
-                        pager.Params.Add(new DBParameter(ctrl.id, (int)enu));
+                        pager.Params.Add(new DBParameter(ctrl.id, (int)enumValue));
 
                         //Now we add the filter where clause so that it can be filtered
                         pager.Where += string.Format(" AND JOB.{0} = {1}", ctrl.id.ToUpper(), queryValue);
@@ -1053,7 +1053,7 @@ namespace Welririx.Core.BatchProcessing
                 string queryJoin = string.Format("JC{0}", Conditions.Count.ToString());
                 
                 string queryValue = CurrentUser.GetProvider().Dialect.CreateParameterName(queryJoin + "_VALUE");
-                string tmpWhere = CurrentUser.GetProvider().Dialect.RenderUpperFunction(string.Format("{0}.READABLEVALUE", queryJoin));
+                string upperValueColumn = CurrentUser.GetProvider().Dialect.RenderUpperFunction(string.Format("{0}.READABLEVALUE", queryJoin));
 
                 pager.Select += string.Format(", {0}.JOB AS {0}JOB, {0}.PROPERTYNAME AS {0}PROPERTYNAME, {0}.READABLEVALUE AS {0}VALUE", queryJoin);
                 pager.From += string.Format("{0} CORE_BATCHPROCESSING.JOBCONDITION {1}", Conditions.Count > 1 ? "," : "", queryJoin);
@@ -1061,11 +1061,11 @@ namespace Welririx.Core.BatchProcessing
 
                 if (op == ComparisonOperator.Equal)
                 {
-                    pager.Where += string.Format(" AND {0} = {1}", tmpWhere, queryValue);
+                    pager.Where += string.Format(" AND {0} = {1}", upperValueColumn, queryValue);
                 }
                 else
                 {
-                    pager.Where += string.Format(" AND {0} LIKE {1}", tmpWhere, queryValue);
+                    pager.Where += string.Format(" AND {0} LIKE {1}", upperValueColumn, queryValue);
                 }
 
                 //we uppercase the value as the where clause is uppercasing this
@@ -1099,8 +1099,8 @@ namespace Welririx.Core.BatchProcessing
         public virtual Result OnShowAvailableTasks()
         {
             Result result = Result.Success;
-            string callToken = this.GetControlValContaining<string>(this.VContext.SourceID);
-            result = this.CallChildApplet("Welririx.Core.BatchProcessing.AvailableTasksApplet", new EventDelegate(this.OnAvailableTasksClosed), new object[] { callToken, UseCalendarType });
+            string taskName = this.GetControlValContaining<string>(this.VContext.SourceID);
+            result = this.CallChildApplet("Welririx.Core.BatchProcessing.AvailableTasksApplet", new EventDelegate(this.OnAvailableTasksClosed), new object[] { taskName, UseCalendarType });
             return result;
         }
 

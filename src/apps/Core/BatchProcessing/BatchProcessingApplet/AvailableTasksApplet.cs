@@ -62,10 +62,10 @@ namespace Welririx.Core.BatchProcessing
         private void AddTaskToList(TaskConfigElement task, IList list)
         {
             string searchValue = _initValue;
-            string appletNameVal = ControlValues["ebName"] as string;
-            if (!String.IsNullOrEmpty(appletNameVal))
+            string typedName = ControlValues["ebName"] as string;
+            if (!String.IsNullOrEmpty(typedName))
             {
-                searchValue = appletNameVal;
+                searchValue = typedName;
             }
 
             //Must escape possible special chars in search form
@@ -130,9 +130,9 @@ namespace Welririx.Core.BatchProcessing
         #region IComparer Members
         int IComparer.Compare(object x, object y)
         {
-            TaskConfigElement file0 = (TaskConfigElement)x;
-            TaskConfigElement file1 = (TaskConfigElement)y;
-            return file0.Name.CompareTo(file1.Name);
+            TaskConfigElement taskX = (TaskConfigElement)x;
+            TaskConfigElement taskY = (TaskConfigElement)y;
+            return taskX.Name.CompareTo(taskY.Name);
         }
         #endregion
     }

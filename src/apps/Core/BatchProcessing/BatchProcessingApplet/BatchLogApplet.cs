@@ -89,15 +89,15 @@ namespace Welririx.Core.BatchProcessing
             #region Type
 
             string enumValue;
-            string tableName = "SearchCombo_ddStatus";
+            string controlName = "SearchCombo_ddStatus";
             string column = "TaskLog.Status";
 
-            if ((GetControlValueContaining(tableName) != null) && (GetControlValueContaining(tableName).ToString() != "") && (GetControlValueContaining(tableName).ToString() != "None"))
+            if ((GetControlValueContaining(controlName) != null) && (GetControlValueContaining(controlName).ToString() != "") && (GetControlValueContaining(controlName).ToString() != "None"))
             {
-                enumValue = (string)GetControlValueContaining(tableName).ToString();
+                enumValue = (string)GetControlValueContaining(controlName).ToString();
                 BatchTaskLastInvocationStatus valEnum = (BatchTaskLastInvocationStatus)Enum.Parse(typeof(BatchTaskLastInvocationStatus), enumValue);
-                IDOperativeByCommonID xatType = new IDOperativeByCommonID("Core.BatchProcessing", column, ComparisonOperator.Like, valEnum.ToString());
-                dbOps.Add(xatType);
+                IDOperativeByCommonID statusOperative = new IDOperativeByCommonID("Core.BatchProcessing", column, ComparisonOperator.Like, valEnum.ToString());
+                dbOps.Add(statusOperative);
             }
 
             #endregion
@@ -137,18 +137,18 @@ namespace Welririx.Core.BatchProcessing
                     if (int.TryParse(state.SelectedRows[i].Cells[0].Value.ToString(), out taskLogKey))
                     {
                         batchTaskLog.TaskLogKey = taskLogKey;
-                        Result row = batchTaskLog.LoadByKey();
+                        Result rowResult = batchTaskLog.LoadByKey();
 
-                        if (row.IsSuccess)
+                        if (rowResult.IsSuccess)
                         {
-                            row = batchTaskLog.BeginTransaction("DeleteTaskLogEntry");
-                            row = row + batchTaskLog.Delete();
-                            if (row.IsSuccess)
+                            rowResult = batchTaskLog.BeginTransaction("DeleteTaskLogEntry");
+                            rowResult = rowResult + batchTaskLog.Delete();
+                            if (rowResult.IsSuccess)
                                 batchTaskLog.CommitTransaction("DeleteTaskLogEntry");
                             else
                                 batchTaskLog.RollBackTransaction("DeleteTaskLogEntry");
                         }
-                        r = r + row;
+                        r = r + rowResult;
                     }
                 }
 
@@ -171,15 +171,15 @@ namespace Welririx.Core.BatchProcessing
             if (args[0].ToString().ToUpper() != "YES")
                 return r;
 
-            CDBProvider dOut;
-            DataSource DSComObjectLock = new DataSource();
+            CDBProvider provider;
+            DataSource dataSource = new DataSource();
             CDBSchema SchemaReturned;
             SchemaTable sInfoTaskLog;
 
-            string tableLockquery = "";
+            string deleteQuery = "";
 
-            r = ServerApplication.GetProvider(CurrentUser.UsersDefaultProvider.Name, out dOut);
-            SchemaLoader sl = ServerApplication.GetSchemaLoader(dOut);
+            r = ServerApplication.GetProvider(CurrentUser.UsersDefaultProvider.Name, out provider);
+            SchemaLoader sl = ServerApplication.GetSchemaLoader(provider);
             sl.GetTableInfo("Core.BatchProcessing", "TaskLog", out sInfoTaskLog);
 
             r = r + sl.GenerateSchemaByCommonID("Core.BatchProcessing", "TaskLog", out SchemaReturned);
@@ -187,22 +187,22 @@ namespace Welririx.Core.BatchProcessing
 
             if (r.IsSuccess && (sInfoTaskLog != null))
             {
-                tableLockquery = " delete from ";
-                tableLockquery = tableLockquery + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name;
-                tableLockquery = tableLockquery + " where tasklogkey in ( select tasklogkey from " + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name + " limit 1000) ";
+                deleteQuery = " delete from ";
+                deleteQuery = deleteQuery + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name;
+                deleteQuery = deleteQuery + " where tasklogkey in ( select tasklogkey from " + sInfoTaskLog.Owner + "." + sInfoTaskLog.Name + " limit 1000) ";
             }
 
             if (r.IsSuccess)
-                r = r + DSComObjectLock.Init(SchemaReturned, CurrentUser.UsersDefaultProvider);
+                r = r + dataSource.Init(SchemaReturned, CurrentUser.UsersDefaultProvider);
 
             if (r.IsSuccess)
             {
-                r = r + DSComObjectLock.BeginTransaction("DeleteAllTaskLogs");
-                r = r + DSComObjectLock.ExecSQL(tableLockquery);
+                r = r + dataSource.BeginTransaction("DeleteAllTaskLogs");
+                r = r + dataSource.ExecSQL(deleteQuery);
                 if (r.IsSuccess)
-                    DSComObjectLock.Commit("DeleteAllTaskLogs");
+                    dataSource.Commit("DeleteAllTaskLogs");
                 else
-                    DSComObjectLock.Rollback("DeleteAllTaskLogs");
+                    dataSource.Rollback("DeleteAllTaskLogs");
             }
 
             r = r + PerformSearch();
