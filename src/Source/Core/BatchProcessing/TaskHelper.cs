@@ -201,14 +201,12 @@ namespace Welririx.Core.BatchProcessing
             TaskName = "";
             foreach (TaskConfigElement task in availableTasks)
             {
-                string tmpName = task.Name;
-                string tmpMoniker = task.Moniker;
                 string tmpTType = ((int)task.TaskType).ToString();
                 tmpTType.Trim();
                 if (tmpTType == null) tmpTType = "";
-                if (tmpMoniker == TaskMoniker)
+                if (task.Moniker == TaskMoniker)
                 {
-                    TaskName = tmpName;
+                    TaskName = task.Name;
                     if (sTaskType.Length > 0 && tmpTType == sTaskType)
                         break;
                 }
@@ -272,8 +270,8 @@ namespace Welririx.Core.BatchProcessing
         private static bool IsTaskAMatch(string sMonikerTaskType, string strDesiredTask) {
             string[] splitString = sMonikerTaskType.Split('.');
             bool bRetVal = false;
-            foreach (string varString in splitString) {
-                if (varString == strDesiredTask) {
+            foreach (string monikerPart in splitString) {
+                if (monikerPart == strDesiredTask) {
                     bRetVal = true;
                     break;
                 }
