@@ -2503,7 +2503,7 @@ namespace Welririx.Core.BatchProcessing
             Result result = this.LoadSelectedTask(out taskToCheck);
             if (result.IsSuccess)
             {
-                ISchedule currentSchedule = taskToCheck.Schedule[0] as ISchedule;
+                ISchedule currentSchedule = taskToCheck.Schedule[0];
                 result += this.CallChildApplet("Welririx.Core.BatchProcessing.BatchManagerStatusApplet", null, 
                     taskToCheck.TaskKey, currentSchedule.Server.ServerKey);
             }
@@ -2540,7 +2540,7 @@ namespace Welririx.Core.BatchProcessing
             {
                 if (oTask.Schedule.Count == 1)
                 {
-                    ISchedule oSchedule = oTask.Schedule[0] as ISchedule;
+                    ISchedule oSchedule = oTask.Schedule[0];
                     var status = 
                         BatchManagerProxy.GetRunningScheduleStatus(oSchedule, oTask);
                     if (!status.HasValue)

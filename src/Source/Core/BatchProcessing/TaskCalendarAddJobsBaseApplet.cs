@@ -237,7 +237,7 @@ namespace Welririx.Core.BatchProcessing
 			{
 				if (close)
 				{
-					result += result = base.CloseView();
+					result += base.CloseView();
 				}
 			}
 
@@ -451,7 +451,7 @@ namespace Welririx.Core.BatchProcessing
 		{
 			Result result = Result.Success;
 
-			((Welririx.UI.Web.Controls.Page)Page).HeaderTitle = PageTitle;
+			Page.HeaderTitle = PageTitle;
 
 			return result;
 		}

@@ -324,7 +324,7 @@ namespace Welririx.Core.BatchProcessing
         /// <returns></returns>
         protected string GetCurrentTaskName()
         {
-            string name = (string)GetControlValue(TASK_TYPE_EDITBOX); ;
+            string name = (string)GetControlValue(TASK_TYPE_EDITBOX);
             return name;
         }
 

@@ -194,7 +194,7 @@ namespace Welririx.Core.BatchProcessing
 
             try
             {
-                ((Welririx.UI.Web.Controls.Page)Page).HeaderTitle = PageTitle;
+                Page.HeaderTitle = PageTitle;
 
                 retVal = base.InitialLoad();
                 if (retVal.IsSuccess)
@@ -221,7 +221,7 @@ namespace Welririx.Core.BatchProcessing
 			{
 				foreach (CtrlInfoBase child in ConditionControls)
 				{
-					System.Web.UI.Control control = this.FindControl(GetControlName(child.id)) as System.Web.UI.Control;
+					System.Web.UI.Control control = this.FindControl(GetControlName(child.id));
 					if (control != null)
 					{
 						InfoViewerPage.InitControlForInfoViewer(control);

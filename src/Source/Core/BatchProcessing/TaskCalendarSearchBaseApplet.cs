@@ -82,7 +82,7 @@ namespace Welririx.Core.BatchProcessing
                 DateTime dt = DateTime.MinValue;
                 IServer server;
 
-                server = server = BatchManagerConfig.GetDefaultServer(this.CurrentUser);
+                server = BatchManagerConfig.GetDefaultServer(this.CurrentUser);
                 if (server != null)
                 {
                     dt = server.CommonDate;
@@ -814,7 +814,7 @@ namespace Welririx.Core.BatchProcessing
                 int lastStatus = Converter.CastToInt(row["STATUS"]);
                 EnumerationUtil util = ServerApplication.EnumerationsConfig.GetEnumerationUtil(type);
 
-                row["JOBSTATUS"] = util.GetDisplayText((Enum)(BatchTaskLastInvocationStatus)lastStatus);
+                row["JOBSTATUS"] = util.GetDisplayText((BatchTaskLastInvocationStatus)lastStatus);
             }
 
             if (result.IsSuccess)

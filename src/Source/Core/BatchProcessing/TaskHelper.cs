@@ -68,9 +68,7 @@ namespace Welririx.Core.BatchProcessing
                 ThrowInvalidTaskError(taskName, o);
             }
 
-            string lastPart = selectedTask.Moniker + "." + ((int)selectedTask.TaskType).ToString();
-
-            return lastPart;
+            return selectedTask.Moniker + "." + ((int)selectedTask.TaskType).ToString();
         }
 
         public static bool GetTaskByMoniker(string moniker, out TaskConfigElement selectedTask)

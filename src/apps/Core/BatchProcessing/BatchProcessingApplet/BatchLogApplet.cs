@@ -94,7 +94,7 @@ namespace Welririx.Core.BatchProcessing
 
             if ((GetControlValueContaining(controlName) != null) && (GetControlValueContaining(controlName).ToString() != "") && (GetControlValueContaining(controlName).ToString() != "None"))
             {
-                enumValue = (string)GetControlValueContaining(controlName).ToString();
+                enumValue = GetControlValueContaining(controlName).ToString();
                 BatchTaskLastInvocationStatus valEnum = (BatchTaskLastInvocationStatus)Enum.Parse(typeof(BatchTaskLastInvocationStatus), enumValue);
                 IDOperativeByCommonID statusOperative = new IDOperativeByCommonID("Core.BatchProcessing", column, ComparisonOperator.Like, valEnum.ToString());
                 dbOps.Add(statusOperative);
