@@ -160,7 +160,7 @@ namespace Welririx.Core.BatchProcessing
 
 		public bool IsTaskSpecified
 		{
-			get { return (TaskKey != null) && (TaskKey > 1); }
+			get { return (TaskKey != null) && (TaskKey > NullDefault.IntDefault); }
 		}
 		#endregion
 		#region Public

@@ -343,7 +343,7 @@ namespace Welririx.Core.BatchProcessing
                     }
                     else
                     {
-                        strServerKey = strSelectedNodeIdTokens[2];
+                        strServerKey = strSelectedNodeIdTokens[m_Server_Level];
                     }
                 }
 
@@ -453,7 +453,7 @@ namespace Welririx.Core.BatchProcessing
 
                         if (!oTask.UseCalendar)
                         {
-                            if (iTaskKey > 1)
+                            if (iTaskKey > NullDefault.IntDefault)
                             {
                                 oResult += this.AddChildAppletEx(null, uccMonikerSub, (string)this.GetStateValue("TaskPageDecoratorID") + "TaskScheduleControl", null, oTask.Condition, iTaskKey);
                             }
@@ -2321,9 +2321,9 @@ namespace Welririx.Core.BatchProcessing
             Result oResult = Result.Success;
             ISchedule oSchedule = (ISchedule)this.CompList.GetByID(BatchProcessingApplet.m_Schedule);
 
-            if ((oSchedule == null) || (oSchedule.ScheduleKey <= 1))
+            if ((oSchedule == null) || (oSchedule.ScheduleKey <= NullDefault.IntDefault))
             {
-                oResult += this.LoadTask(tokens[3]);
+                oResult += this.LoadTask(tokens[m_Task_Level]);
             }
 
           
@@ -2461,7 +2461,7 @@ namespace Welririx.Core.BatchProcessing
             {
                 ISchedule oSchedule = (ISchedule)CompList.GetByID(BatchProcessingApplet.m_Schedule);
 
-                if (oSchedule.ScheduleKey > 1)
+                if (oSchedule.ScheduleKey > NullDefault.IntDefault)
                 {
                     ITask oTask;
                     oResult += this.LoadSelectedTask(out oTask);
@@ -2689,7 +2689,7 @@ namespace Welririx.Core.BatchProcessing
                 ISchedule oSchedule = (ISchedule)CompList.GetByID(BatchProcessingApplet.m_Schedule);
                 ITask oTask = CompList.GetById<ITask>(BatchProcessingApplet.m_Task);
 
-                if (oSchedule.ScheduleKey > 1)
+                if (oSchedule.ScheduleKey > NullDefault.IntDefault)
                 {
                     this.EnqueueWelririxBatchTask(oSchedule, oTask);
 

@@ -361,7 +361,7 @@ namespace Welririx.Core.BatchProcessing
                     {
                         job = (IJob)CompList.GetByID(JOB);
                         //only pass in the job moniker if the job has been initialized
-                        if (job.JobKey <= 1)
+                        if (job.JobKey <= NullDefault.IntDefault)
                         {
                             job = null;
                         }
@@ -390,7 +390,7 @@ namespace Welririx.Core.BatchProcessing
                             result += base.AddChildAppletEx(null, newUccTaskMoniker, ConditionUcc, null,
                                 NullDefault.Check(), applicationType);
                         }
-                        else if (taskConfigElement.UseCalendarType != (BatchProcessingConfig.UseCalendarType)0)
+                        else if (taskConfigElement.UseCalendarType != BatchProcessingConfig.UseCalendarType.None)
                         {
                             if (taskConfigElement.uccAppletModifiedForTaskCalendar == true)
                             {

@@ -828,7 +828,7 @@ namespace Welririx.Core.BatchProcessing
                     {
                         if (
                             (task.RunViewerMoniker == null || task.RunViewerMoniker.Length == 0) ||
-                            ((runNumber <= 1) && (runNumber !=null))
+                            ((runNumber <= NullDefault.IntDefault) && (runNumber !=null))
                            )
                         {
                          row["RUNNUMBER"] = "";

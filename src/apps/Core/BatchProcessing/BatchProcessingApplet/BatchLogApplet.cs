@@ -83,7 +83,7 @@ namespace Welririx.Core.BatchProcessing
             }
             if (!showDisabled)
             {
-                dbOps.Add(new IDOperativeByCommonID("Core.BatchProcessing", "TaskLog.Schedule.ScheduleStatus", ComparisonOperator.EqualsTo, 1));
+                dbOps.Add(new IDOperativeByCommonID("Core.BatchProcessing", "TaskLog.Schedule.ScheduleStatus", ComparisonOperator.EqualsTo, (int)BatchScheduleStatus.Scheduled));
             }
 
             #region Type
