@@ -14,7 +14,7 @@ using Welririx.Core.Data;
 using Welririx.Core.ServerApplication;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
-using WebControl = System.Web.UI.Control;
+using Control = System.Web.UI.Control;
 
 namespace Welririx.UI.Web.Events
 {
@@ -218,19 +218,19 @@ namespace Welririx.UI.Web
 
         // ----- controls of the current page -----
 
-        public WebControl FindControl(string id)
+        public Control FindControl(string id)
         {
             return Page == null ? null : Find(Page, c => c.ID == id || c.ClientID == id);
         }
 
         public T FindControl<T>(string id) where T : class { return FindControl(id) as T; }
 
-        internal static WebControl Find(WebControl parent, Func<WebControl, bool> match)
+        internal static Control Find(Control parent, Func<Control, bool> match)
         {
-            foreach (WebControl c in parent.Controls)
+            foreach (Control c in parent.Controls)
             {
                 if (c.ID != null && match(c)) return c;
-                WebControl found = Find(c, match);
+                Control found = Find(c, match);
                 if (found != null) return found;
             }
             return null;
@@ -256,7 +256,7 @@ namespace Welririx.UI.Web
         {
             foreach (object key in ControlValues.Keys)
                 if (key.ToString().Contains(idPart)) return key.ToString();
-            WebControl control = Page == null ? null : Find(Page, c => c is IValueControl && c.ClientID.Contains(idPart));
+            Control control = Page == null ? null : Find(Page, c => c is IValueControl && c.ClientID.Contains(idPart));
             return control == null ? null : control.ClientID;
         }
 
@@ -296,7 +296,7 @@ namespace Welririx.UI.Web
 
         public string GetDecoratedName(string id)
         {
-            WebControl control = FindControl(id);
+            Control control = FindControl(id);
             return control == null ? id : control.ClientID;
         }
 
@@ -313,9 +313,9 @@ namespace Welririx.UI.Web
             return valid;
         }
 
-        internal static IEnumerable<T> All<T>(WebControl parent) where T : WebControl
+        internal static IEnumerable<T> All<T>(Control parent) where T : Control
         {
-            foreach (WebControl c in parent.Controls)
+            foreach (Control c in parent.Controls)
             {
                 if (c is T) yield return (T)c;
                 foreach (T inner in All<T>(c)) yield return inner;

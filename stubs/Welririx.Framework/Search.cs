@@ -15,15 +15,15 @@ namespace Welririx.Search
     {
         public string DefaultTitle { get; set; }
 
-        public Result InitView(bool flag)
+        public Result InitView(bool searchOnOpen)
         {
-            return InitView(flag, null);
+            return InitView(searchOnOpen, null);
         }
 
-        /// <summary>Opens the search window with the search view; flag: search as it opens.</summary>
-        public Result InitView(bool flag, string viewUrl)
+        /// <summary>Opens the search window with the search view; searchOnOpen: search as it opens.</summary>
+        public Result InitView(bool searchOnOpen, string viewUrl)
         {
-            SaveStateValue("Welririx.Search.OnOpen", flag);
+            SaveStateValue("Welririx.Search.OnOpen", searchOnOpen);
             if (viewUrl != null)
                 SwapView("SearchView", viewUrl);
             return OpenModalWindow(VContext.AppPath + "/Welririx/Search.aspx", 800, 600, DefaultTitle);

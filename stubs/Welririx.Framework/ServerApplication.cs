@@ -153,8 +153,8 @@ namespace Welririx.Core.ServerApplication
         /// <summary>The class X beside the interface IX.</summary>
         public static T Create<T>(Welririx.Core.AccessControl.IAccessUser user)
         {
-            Type face = typeof(T);
-            return (T)Create(face.Namespace + "." + face.Name.Substring(1), user);
+            Type interfaceType = typeof(T);
+            return (T)Create(interfaceType.Namespace + "." + interfaceType.Name.Substring(1), user);
         }
     }
 }

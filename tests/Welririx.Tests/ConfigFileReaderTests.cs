@@ -46,7 +46,7 @@ namespace Welririx.Tests
             ConfigFileReader reader = new ConfigFileReader(path);
             reader.SelectNodes("/configuration/task");
 
-            reader.InsertElementAfter((System.Xml.XmlElement)(System.Xml.XmlNode)reader.CreateElement("task", "name=c"), reader[0]);
+            reader.InsertElementAfter((System.Xml.XmlElement)reader.CreateElement("task", "name=c"), reader[0]);
             Assert.Equal("<configuration><task name=\"a\" /><task name=\"c\" /><task name=\"b\" /></configuration>", reader.FirstChild.OuterXml);
 
             Assert.Throws<FileNotFoundException>(() => new ConfigFileReader(path + ".missing"));

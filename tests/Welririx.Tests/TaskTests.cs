@@ -114,14 +114,14 @@ namespace Welririx.Tests
 
             browser.Node("OnDisableTask", TestData.Node(server, parent));
             Assert.Contains("The task cannot be disabled: it has subtasks.", browser.Html);
-            Assert.Equal(BatchScheduleStatus.Scheduled, TaskNamedKey(parent).Schedule[0].ScheduleStatus);
+            Assert.Equal(BatchScheduleStatus.Scheduled, Reloaded(parent).Schedule[0].ScheduleStatus);
 
             browser.Node("OnDisableTask", TestData.Node(server, lone));
-            Assert.Equal(BatchScheduleStatus.Disabled, TaskNamedKey(lone).Schedule[0].ScheduleStatus);
+            Assert.Equal(BatchScheduleStatus.Disabled, Reloaded(lone).Schedule[0].ScheduleStatus);
             Assert.Contains(">lone (Idle, Disabled)</button>", browser.Html);
         }
 
-        private static Task TaskNamedKey(Task task)
+        private static Task Reloaded(Task task)
         {
             Task loaded = new Task { TaskKey = task.TaskKey };
             loaded.LoadByKey();
